@@ -1,0 +1,13 @@
+using HighriseAPI.Models.Entity;
+using HighriseAPI.Models.Specification;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading.Tasks;
+
+namespace HighriseAPI.Models.DataModel.Interface
+{
+    public interface ISpecificationRepo
+    {
+        Task<DataTable> GetSpecification(Dictionary<string, dynamic> objData);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Data;
+using HighriseAPI.Models.Entity;
+using HighriseAPI.Models.WBS;
+
+namespace HighriseAPI.Models.DataModel.Interface
+{
+    public interface IWBSRepo
+    {
+         DataTable GetTaskListFromTaskTb(Dictionary<string, dynamic> objData);
+         DataTable GetRequirementForTaskAndLibrary(Dictionary<string, dynamic> objData);
+         DataTable TaskSearchTree(Dictionary<string, dynamic> objData);
+         DataTable GetWBSTaskList_Search(Dictionary<string, dynamic> objData);
+    }
+}

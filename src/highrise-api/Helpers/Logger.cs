@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+
+namespace HighriseAPI.Helpers
+{
+    /// <summary>
+    /// Singleton class to generate logs
+    /// </summary>
+    public sealed class Logger
+    {
+        /// <summary>
+        /// Become true if loger is active
+        /// </summary>
+        public bool IsTrackActive = false;
+
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Logger"/> class.
+        /// </summary>
+        public Logger()
+        {
+        }
+
+        private static Logger logInstance = null;
+        private static readonly object padlock = new object();
+
+        public static Logger GetInstance
+        {
+            get
+            {
+                lock (padlock)
+                {
+                    if (logInstance == null)
+                    {
+                        logInstance = new Logger();
+                    }
+                    return logInstance;
+                }
+            }
+        }
+
+        public void Log(int Module_Id, LogType logType, string strContent)
+        {
+            string SubPath = "C:\\Authaptestlog";
+            bool exists = System.IO.Directory.Exists(SubPath);
+            if (!exists)
+                System.IO.Directory.CreateDirectory(SubPath);
+
+            String fileName = SubPath + "/" + string.Format("{0:yyyy-MM-dd}", DateTime.Now) + "_LogReportingAPI.log";
+            var output =string.Format("{0:yyyy-MM-dd hh:mm:ss}" + " __ " + "{1}", DateTime.Now, logType.ToString() + " : " + strContent);
+            if (!File.Exists(fileName))
+            {
+                // Create a file to write to.
+                using (StreamWriter sw = File.CreateText(fileName))                   
+                        sw.WriteLine(output);
+            }
+            else
+            {
+                using (StreamWriter sw = File.AppendText(fileName))
+                        sw.WriteLine(output);
+            }
+        }
+    }
+}
