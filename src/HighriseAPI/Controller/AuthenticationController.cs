@@ -726,6 +726,7 @@ namespace HighriseAPI.Controller
             try
             {
                 dtUpdateLoginStatus = AuthRepo.UpdateLicenseKey(objData);
+                objBaseResponse.IsSuccess = true;
             }
             catch
             {

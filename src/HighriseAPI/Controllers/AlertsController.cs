@@ -1,5 +1,4 @@
 using HighriseAPI.Common;
-using HighriseAPI.Models.CustomModels.LoggerHelper;
 using HighriseAPI.Models.DataModel.Interface;
 using HighriseAPI.Models.Entity;
 using Microsoft.AspNetCore.Authorization;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using System.Data;
-using static HighriseAPI.Models.Entity.ThemeSettings;
 
 namespace HighriseAPI.Controllers
 {

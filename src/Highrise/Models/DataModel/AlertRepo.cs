@@ -717,7 +717,7 @@ namespace HighriseAPI.Models.DataModel
 
         public async Task<int> SaveTrigger(Dictionary<string, object> objData)
         {
-            string strSP = DatabaseNames.HighriseAlerts + ".." + "SP_TR_EventConfig_Delete";
+            string strSP = DatabaseNames.HighriseAlerts + ".." + "SP_TR_EventConfig_InsertUpdate";
             int result = 1;
             using (SqlConnection connection = new SqlConnection(Config.GetConnectionString("HighriseConnectionString")))
             {

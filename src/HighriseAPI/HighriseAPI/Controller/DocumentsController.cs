@@ -1,6 +1,4 @@
-using HighriseAPI.App_Code;
 using HighriseAPI.Models.DataModel.Interface;
-using HighriseAPI.Models.Document;
 using HighriseAPI.Models.Entity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;

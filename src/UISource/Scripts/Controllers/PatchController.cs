@@ -1,9 +1,6 @@
-using Highrise.HelperClass;
 using HighriseAPI.Filters;
 using HighriseAPI.Helpers;
-using HighriseAPI.Models.DataAccess;
 using HighriseAPI.Models.DataModel.Interface;
-using HighriseFramework;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
@@ -71,7 +68,7 @@ namespace HighriseAPI.Controllers
                             objData["InstallationId"] = Convert.ToString(CurrentInstallationID);
 
                             
-                            string highrisepatchserver = @"https://updates.example/CoreAPI/Patch";
+                            string highrisepatchserver = configuration["HighriseUpdateServer"] + "/CoreAPI/Patch";
 
                             using (WebClient client = new WebClient())
                             {
@@ -129,7 +126,7 @@ namespace HighriseAPI.Controllers
             BaseResponse response = new BaseResponse();
             try
             {
-                string highrisepatchserver = @"https://updates.example/CoreAPI/Patch";
+                string highrisepatchserver = configuration["HighriseUpdateServer"] + "/CoreAPI/Patch";
 
 
 
@@ -184,7 +181,7 @@ namespace HighriseAPI.Controllers
             BaseResponse response = new BaseResponse();
             try
             {
-                string highrisepatchserver = @"https://updates.example/CoreAPI/Patch";
+                string highrisepatchserver = configuration["HighriseUpdateServer"] + "/CoreAPI/Patch";
 
 
                 
@@ -327,7 +324,7 @@ namespace HighriseAPI.Controllers
         [NonAction]
         public void UpdateHighrisePatchStatus(Dictionary<string, object> objData)
         {
-            string highrisepatchserver = @"https://updates.example/CoreAPI/Patch";
+            string highrisepatchserver = configuration["HighriseUpdateServer"] + "/CoreAPI/Patch";
 
             using (WebClient client = new WebClient())
             {
@@ -416,7 +413,7 @@ namespace HighriseAPI.Controllers
                 //Getting Zip
                 HotfixLogMessage("getting zip start");
                 string patchfile = patch + ".zip";
-                string fileUrl = "https://updates.example/Patches/" + patchfile;
+                string fileUrl = configuration["HighriseUpdateServer"] + "/Patches/" + patchfile;
 
                 try
                 {

@@ -1,4 +1,3 @@
-using Highrise.HelperClass;
 using HighriseAPI.Models.DataModel.Interface;
 using HighriseAPI.Models.Entity;
 using Microsoft.AspNetCore.Authorization;

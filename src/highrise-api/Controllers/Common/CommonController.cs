@@ -1,11 +1,9 @@
 using HighriseAPI.Helpers;
 using HighriseAPI.Models.Entity;
-using HighriseAPI.Models.DataModel.Repo;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.Tokens;
-using MC.WebApi.Models;
 using Newtonsoft.Json;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;

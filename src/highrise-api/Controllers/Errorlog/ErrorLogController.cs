@@ -1,6 +1,5 @@
 using HighriseAPI.Helpers;
 using HighriseAPI.Models.DataModel.Interface;
-using HighriseAPI.Models.DataModel.Repo;
 using HighriseAPI.Models.Entity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using HighriseAPI.Models.DataStudio;
 using HighriseAPI.Models.Entity;
 
 namespace HighriseAPI.Models.DataModel.Interface

@@ -1,5 +1,4 @@
 using HighriseAPI.Models.Entity;
-using HighriseAPI.Models.Theme;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;

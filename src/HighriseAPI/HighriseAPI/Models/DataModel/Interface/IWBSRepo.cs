@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using HighriseAPI.Models.Entity;
-using HighriseAPI.Models.WBS;
 
 namespace HighriseAPI.Models.DataModel.Interface
 {

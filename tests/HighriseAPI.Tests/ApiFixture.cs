@@ -1,0 +1,50 @@
+using System.Data.SqlClient;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Xunit;
+
+namespace HighriseAPI.Tests
+{
+    /// <summary>
+    /// The program as it starts, over the running stack (MariaDB behind the SQL Server stand-in).
+    /// </summary>
+    public class ApiFixture : WebApplicationFactory<Program>
+    {
+        public const string ConnectionString = "Data Source=127.0.0.1,1433;Initial Catalog=Admintool;User ID=highrise;Password=highrise";
+        private static readonly Random random = new Random();
+
+        public HttpClient Client()
+        {
+            HttpClient client = CreateClient();
+            var token = Post(client, "Authentication/ReGenerateToken", new { UserId = "1" });
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.GetProperty("clientMessage").GetString());
+            return client;
+        }
+
+        public static JsonElement Post(HttpClient client, string path, object body)
+        {
+            HttpResponseMessage response = client.PostAsJsonAsync(path, body).Result;
+            Assert.True(response.IsSuccessStatusCode, path + " answered " + (int)response.StatusCode);
+            return JsonDocument.Parse(response.Content.ReadAsStringAsync().Result).RootElement.Clone();
+        }
+
+        /// <summary>The Data of a BaseResponse, parsed</summary>
+        public static JsonElement Data(JsonElement response) => JsonDocument.Parse(response.GetProperty("data").GetString()).RootElement.Clone();
+
+        public static int NewGuid() { lock (random) return random.Next(100000, int.MaxValue); }
+
+        /// <summary>Runs SQL (MariaDB's dialect) through the stand-in, for rows that the API has no save for</summary>
+        public static int Sql(string text)
+        {
+            using var connection = new SqlConnection(ConnectionString);
+            connection.Open();
+            using var command = new SqlCommand(text, connection);
+            return command.ExecuteNonQuery();
+        }
+    }
+
+    [CollectionDefinition("api")]
+    public class ApiCollection : ICollectionFixture<ApiFixture> { }
+}

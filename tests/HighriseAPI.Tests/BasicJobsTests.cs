@@ -1,0 +1,56 @@
+using System.Net;
+using System.Text.Json;
+using Xunit;
+using static HighriseAPI.Tests.ApiFixture;
+
+namespace HighriseAPI.Tests
+{
+    [Collection("api")]
+    public class BasicJobsTests
+    {
+        private readonly ApiFixture api;
+        public BasicJobsTests(ApiFixture fixture) { api = fixture; }
+
+        [Fact]
+        public void Captcha_GivesSixDigitsAndGif_HexForType1()
+        {
+            var client = api.CreateClient();
+            var plain = JsonDocument.Parse(client.GetStringAsync("HighriseCaptcha/GetCaptcha").Result).RootElement;
+            var captcha = plain.GetProperty("lstCaptcha")[0];
+            Assert.True(plain.GetProperty("isSuccess").GetBoolean());
+            Assert.Matches("^[0-9]{6}$", captcha.GetProperty("captchaCode").GetString());
+            byte[] image = Convert.FromBase64String(captcha.GetProperty("captchaBase64string").GetString());
+            Assert.Equal("GIF", System.Text.Encoding.ASCII.GetString(image, 0, 3));
+
+            var hex = JsonDocument.Parse(client.GetStringAsync("HighriseCaptcha/GetCaptcha?CaptchaType=1").Result).RootElement;
+            Assert.Matches("^[0-9A-F]{5,6}$", hex.GetProperty("lstCaptcha")[0].GetProperty("captchaCode").GetString());
+        }
+
+        [Fact]
+        public void RegeneratedToken_IsAccepted_AndNoTokenIsRefused()
+        {
+            Assert.True(Post(api.Client(), "Authentication/ValidateAccessToken", new { }).GetProperty("isSuccess").GetBoolean());
+            var response = api.CreateClient().PostAsync("Authentication/ValidateAccessToken", new StringContent("{}", null, "application/json")).Result;
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public void AttachFileInfo_GivesNameSizeAndIcon()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "attach-" + NewGuid() + ".pdf");
+            File.WriteAllBytes(path, new byte[1536]);
+            var info = Data(Post(api.Client(), "Alerts/GetAttachfileinfo", new { file = path }))[0];
+            Assert.Equal(Path.GetFileName(path), info.GetProperty("attachfilename").GetString());
+            Assert.Equal("1.5 KB", info.GetProperty("attachFileSize").GetString());
+            Assert.Equal("fa-file-pdf-o", info.GetProperty("attachfileicon").GetString());
+        }
+
+        [Fact]
+        public void Swagger_ListsTheControllersActions()
+        {
+            string swagger = api.CreateClient().GetStringAsync("swagger/v1/swagger.json").Result;
+            foreach (string action in new[] { "/Authentication/Login", "/Alerts/SendInstanceEmail", "/Documents/DocumentUpload", "/Patch/ExecutePatch", "/WBS/TaskSearchTree", "/Theme/GetDisplayTheme", "/TermsAndConditions/TAndC_Header_Get", "/HighriseCaptcha/GetCaptcha" })
+                Assert.Contains(action, swagger);
+        }
+    }
+}
