@@ -15,6 +15,119 @@ CREATE TABLE IF NOT EXISTS ErrorLog (
   ErrorMessageDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
+CREATE TABLE IF NOT EXISTS Roles (
+  RoleId INT PRIMARY KEY,
+  GUID INT NOT NULL,
+  RoleName VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS Users (
+  UserId INT PRIMARY KEY,
+  GUID INT NOT NULL,
+  UserName VARCHAR(200) NOT NULL UNIQUE,
+  Password VARCHAR(200) NOT NULL,
+  Email VARCHAR(200),
+  RoleId INT,
+  LicenseKey VARCHAR(200),
+  InstallationId VARCHAR(50),
+  Currency VARCHAR(20),
+  TermsConditions BOOLEAN NOT NULL DEFAULT TRUE,
+  LastPasswordChangedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  IsLockedOut BOOLEAN NOT NULL DEFAULT FALSE,
+  LastLockoutDate DATETIME,
+  FailedPasswordAttemptCount INT NOT NULL DEFAULT 0,
+  FailedPasswordAttemptWindowStart DATETIME,
+  LastLoginDate DATETIME,
+  LastActivityDate DATETIME
+);
+
+-- A licence's usage limit (not its activation details, which come only from the licensing server)
+CREATE TABLE IF NOT EXISTS Licenses (
+  License_Key VARCHAR(200) PRIMARY KEY,
+  License_Type VARCHAR(50),
+  ConcurrencyCount INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS LicenseMenuSubscription (
+  LicenseKey VARCHAR(200) NOT NULL,
+  ModuleID VARCHAR(50),
+  MenuLevel INT,
+  Menu TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Modules (
+  Module_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  Module_Name VARCHAR(200) NOT NULL,
+  Display_Order INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (GUID, Module_Id)
+);
+
+CREATE TABLE IF NOT EXISTS Menus (
+  Menu_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  Module_Id INT NOT NULL,
+  Parent_Menu_Id INT NOT NULL DEFAULT 0,
+  Menu_Name VARCHAR(200) NOT NULL,
+  Page_Name VARCHAR(200),
+  Display_Order INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (GUID, Menu_Id)
+);
+
+CREATE TABLE IF NOT EXISTS UserModuleRights (
+  GUID INT NOT NULL,
+  UserId INT NOT NULL,
+  Module_Id INT NOT NULL,
+  PRIMARY KEY (GUID, UserId, Module_Id)
+);
+
+CREATE TABLE IF NOT EXISTS UserMenuRights (
+  GUID INT NOT NULL,
+  UserId INT NOT NULL,
+  Menu_Id INT NOT NULL,
+  Is_View BOOLEAN NOT NULL DEFAULT TRUE,
+  Is_Add BOOLEAN NOT NULL DEFAULT FALSE,
+  Is_Edit BOOLEAN NOT NULL DEFAULT FALSE,
+  Is_Delete BOOLEAN NOT NULL DEFAULT FALSE,
+  PRIMARY KEY (GUID, UserId, Menu_Id)
+);
+
+CREATE TABLE IF NOT EXISTS LoginLog (
+  LogID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID VARCHAR(50),
+  GUID VARCHAR(50),
+  LoggedIn BOOLEAN NOT NULL,
+  IPAddress VARCHAR(100),
+  MachineName VARCHAR(200),
+  Browser VARCHAR(200),
+  OperatingSystem VARCHAR(500),
+  Remarks VARCHAR(500),
+  ModuleId VARCHAR(50),
+  LoginTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  LogoutTime DATETIME
+);
+
+CREATE TABLE IF NOT EXISTS LoginNotification (
+  Notification_Id INT AUTO_INCREMENT PRIMARY KEY,
+  GUID INT NOT NULL,
+  Title VARCHAR(500),
+  Message TEXT,
+  From_Date DATETIME,
+  To_Date DATETIME,
+  Is_Active BOOLEAN NOT NULL DEFAULT TRUE,
+  Created_By VARCHAR(200),
+  Created_On DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE IF NOT EXISTS LoginNotificationAction (
+  Action_Id INT AUTO_INCREMENT PRIMARY KEY,
+  Notification_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  UserId VARCHAR(50) NOT NULL,
+  Action VARCHAR(100),
+  Action_On DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
 DELIMITER $$
 
 DROP PROCEDURE IF EXISTS SP_InsertUpdate_ErrorMessage $$
@@ -49,6 +162,191 @@ BEGIN
     AND (IFNULL(ModuleVersion, '') = '' OR e.ModuleVersion = ModuleVersion)
     AND (IFNULL(ErrorMessage, '') = '' OR e.ErrorMessageDescription LIKE CONCAT('%', ErrorMessage, '%'))
   ORDER BY e.ErrorMessageDate DESC, e.ErrorLogId DESC;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_Login $$
+CREATE PROCEDURE SP_Web_Login(IN UserName VARCHAR(200), IN OrgCode VARCHAR(200), IN AuthKey VARCHAR(500),
+  IN SessionUserId VARCHAR(50), IN SessionLogId VARCHAR(50), IN ModuleId VARCHAR(50), IN IPAddress VARCHAR(100),
+  IN MachineName VARCHAR(200), IN Browser VARCHAR(200), IN Password VARCHAR(200))
+BEGIN
+  SELECT u.LicenseKey, u.GUID, u.InstallationId, u.UserId, u.RoleId, r.RoleName, u.UserName, u.Currency,
+         u.TermsConditions, u.LastPasswordChangedDate
+  FROM Users u LEFT JOIN Roles r ON r.RoleId = u.RoleId
+  WHERE u.UserName = UserName AND u.Password = Password AND u.IsLockedOut = FALSE;
+END $$
+
+DROP PROCEDURE IF EXISTS aspnet_Membership_UpdateUserInfo $$
+CREATE PROCEDURE aspnet_Membership_UpdateUserInfo(IN ApplicationName VARCHAR(200), IN UserName VARCHAR(200),
+  IN IsPasswordCorrect BOOLEAN, IN UpdateLastLoginActivityDate BOOLEAN, IN MaxInvalidPasswordAttempts INT,
+  IN PasswordAttemptWindow INT, IN CurrentTimeUtc DATETIME, IN LastLoginDate DATETIME, IN LastActivityDate DATETIME)
+BEGIN
+  IF IsPasswordCorrect THEN
+    UPDATE Users u SET u.FailedPasswordAttemptCount = 0, u.FailedPasswordAttemptWindowStart = NULL,
+      u.LastLoginDate = IF(UpdateLastLoginActivityDate, LastLoginDate, u.LastLoginDate),
+      u.LastActivityDate = IF(UpdateLastLoginActivityDate, LastActivityDate, u.LastActivityDate)
+    WHERE u.UserName = UserName AND u.IsLockedOut = FALSE;
+  ELSE
+    UPDATE Users u SET
+      u.FailedPasswordAttemptCount = IF(u.FailedPasswordAttemptWindowStart IS NULL
+        OR CurrentTimeUtc > u.FailedPasswordAttemptWindowStart + INTERVAL PasswordAttemptWindow MINUTE, 1, u.FailedPasswordAttemptCount + 1),
+      u.FailedPasswordAttemptWindowStart = IF(u.FailedPasswordAttemptCount = 1, CurrentTimeUtc, u.FailedPasswordAttemptWindowStart),
+      u.IsLockedOut = (u.FailedPasswordAttemptCount >= MaxInvalidPasswordAttempts),
+      u.LastLockoutDate = IF(u.FailedPasswordAttemptCount >= MaxInvalidPasswordAttempts, CurrentTimeUtc, u.LastLockoutDate),
+      u.LastActivityDate = IF(UpdateLastLoginActivityDate, LastActivityDate, u.LastActivityDate)
+    WHERE u.UserName = UserName AND u.IsLockedOut = FALSE;
+  END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_MenuSubcriptionInsertNew1 $$
+CREATE PROCEDURE SP_Web_MenuSubcriptionInsertNew1(IN LicenseKey VARCHAR(200), IN Typ_MS LONGTEXT)
+BEGIN
+  DELETE FROM LicenseMenuSubscription WHERE LicenseMenuSubscription.LicenseKey = LicenseKey;
+  INSERT INTO LicenseMenuSubscription (LicenseKey, ModuleID, MenuLevel, Menu)
+  SELECT LicenseKey, t.ModuleID, t.MenuLevel, t.Menu
+  FROM JSON_TABLE(IFNULL(Typ_MS, '[]'), '$[*]' COLUMNS (ModuleID VARCHAR(50) PATH '$[0]',
+    MenuLevel INT PATH '$[1]', Menu TEXT PATH '$[2]')) t;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetModules $$
+CREATE PROCEDURE SP_Web_GetModules(IN GUID INT)
+BEGIN
+  SELECT m.Module_Id, m.Module_Name, m.Display_Order FROM Modules m
+  WHERE m.GUID = GUID ORDER BY m.Display_Order, m.Module_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS sp_Web_LoadModuleWiseMenu $$
+CREATE PROCEDURE sp_Web_LoadModuleWiseMenu(IN GUID INT, IN UserId INT, IN ModuleId INT)
+BEGIN
+  SELECT mn.Menu_Id, mn.Module_Id, mn.Parent_Menu_Id, mn.Menu_Name, mn.Page_Name, mn.Display_Order
+  FROM Menus mn JOIN UserMenuRights r ON r.GUID = mn.GUID AND r.Menu_Id = mn.Menu_Id AND r.UserId = UserId
+  WHERE mn.GUID = GUID AND mn.Module_Id = ModuleId AND r.Is_View
+  ORDER BY mn.Parent_Menu_Id, mn.Display_Order, mn.Menu_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_LoadSubscribedModulesByUserId $$
+CREATE PROCEDURE SP_Web_LoadSubscribedModulesByUserId(IN GUID INT, IN UserId INT)
+BEGIN
+  SELECT m.Module_Id, m.Module_Name, m.Display_Order
+  FROM Modules m JOIN UserModuleRights r ON r.GUID = m.GUID AND r.Module_Id = m.Module_Id AND r.UserId = UserId
+  WHERE m.GUID = GUID ORDER BY m.Display_Order, m.Module_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetModuleList_ByUserId $$
+CREATE PROCEDURE SP_Web_GetModuleList_ByUserId(IN UserId INT, IN Right_Id INT)
+BEGIN
+  SELECT m.Module_Id, m.Module_Name
+  FROM Users u JOIN UserModuleRights r ON r.GUID = u.GUID AND r.UserId = u.UserId
+  JOIN Modules m ON m.GUID = r.GUID AND m.Module_Id = r.Module_Id
+  WHERE u.UserId = UserId AND (IFNULL(Right_Id, 0) = 0 OR r.Module_Id = Right_Id);
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetProcessList_ByUserId $$
+CREATE PROCEDURE SP_Web_GetProcessList_ByUserId(IN GUID INT, IN UserId INT, IN ModuleId INT)
+BEGIN
+  SELECT mn.Menu_Id AS Process_Id, mn.Menu_Name AS Process_Name, mn.Module_Id, mn.Page_Name,
+         r.Is_View, r.Is_Add, r.Is_Edit, r.Is_Delete
+  FROM Menus mn JOIN UserMenuRights r ON r.GUID = mn.GUID AND r.Menu_Id = mn.Menu_Id AND r.UserId = UserId
+  WHERE mn.GUID = GUID AND (IFNULL(ModuleId, 0) = 0 OR mn.Module_Id = ModuleId)
+  ORDER BY mn.Module_Id, mn.Display_Order, mn.Menu_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetPageSecurity_ByUserId $$
+CREATE PROCEDURE SP_Web_GetPageSecurity_ByUserId(IN UserId INT, IN Right_Type VARCHAR(50), IN PageSecurityName VARCHAR(200))
+BEGIN
+  SELECT CAST(EXISTS (SELECT 1 FROM Menus mn JOIN UserModuleRights mr ON mr.GUID = mn.GUID
+                        AND mr.Module_Id = mn.Module_Id AND mr.UserId = UserId
+                      WHERE mn.Page_Name = PageSecurityName) AS SIGNED) AS Is_Module_Right,
+         CAST(EXISTS (SELECT 1 FROM Menus mn JOIN UserMenuRights r ON r.GUID = mn.GUID
+                        AND r.Menu_Id = mn.Menu_Id AND r.UserId = UserId
+                      WHERE mn.Page_Name = PageSecurityName
+                        AND CASE LOWER(IFNULL(Right_Type, '')) WHEN 'add' THEN r.Is_Add WHEN 'edit' THEN r.Is_Edit
+                              WHEN 'delete' THEN r.Is_Delete ELSE r.Is_View END) AS SIGNED) AS Is_Menu_Right;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_UpdateLogin $$
+CREATE PROCEDURE SP_Web_UpdateLogin(IN UserID VARCHAR(50), IN LoggedIn INT, IN GUID VARCHAR(50),
+  IN IPAddress VARCHAR(100), IN MachineName VARCHAR(200), IN Browser VARCHAR(200), IN OperatingSystem VARCHAR(500),
+  IN Remarks VARCHAR(500), IN LogID INT, IN ModuleId VARCHAR(50))
+BEGIN
+  IF IFNULL(LogID, 0) > 0 THEN
+    UPDATE LoginLog l SET l.LoggedIn = (IFNULL(LoggedIn, 0) <> 0),
+      l.LogoutTime = IF(IFNULL(LoggedIn, 0) = 0, NOW(), NULL), l.Remarks = IFNULL(Remarks, l.Remarks)
+    WHERE l.LogID = LogID;
+    SELECT LogID AS LogID;
+  ELSE
+    INSERT INTO LoginLog (UserID, GUID, LoggedIn, IPAddress, MachineName, Browser, OperatingSystem, Remarks, ModuleId, LogoutTime)
+    VALUES (UserID, GUID, IFNULL(LoggedIn, 0) <> 0, IPAddress, MachineName, Browser, OperatingSystem, Remarks, ModuleId,
+      IF(IFNULL(LoggedIn, 0) = 0, NOW(), NULL));
+    SELECT LAST_INSERT_ID() AS LogID;
+  END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_KillOldSession $$
+CREATE PROCEDURE SP_Web_KillOldSession(IN UserID VARCHAR(50), IN AccessToken TEXT, IN GUID VARCHAR(50))
+BEGIN
+  SELECT l.LogID, l.UserID, l.GUID, l.IPAddress, l.MachineName, l.Browser, l.LoginTime
+  FROM LoginLog l WHERE l.UserID = UserID AND l.LoggedIn AND l.LogoutTime IS NULL;
+  UPDATE LoginLog l SET l.LoggedIn = FALSE, l.LogoutTime = NOW(), l.Remarks = 'Session killed'
+  WHERE l.UserID = UserID AND l.LoggedIn AND l.LogoutTime IS NULL;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_License_Usage_Type1 $$
+CREATE PROCEDURE SP_Web_License_Usage_Type1(IN License_Key VARCHAR(200), IN User_Name VARCHAR(200),
+  IN IPAddress VARCHAR(100), IN BrowserFingerPrintKey VARCHAR(500))
+BEGIN
+  DECLARE limitCount INT DEFAULT (SELECT ConcurrencyCount FROM Licenses WHERE Licenses.License_Key = License_Key);
+  -- the user's open sessions on another machine or browser
+  SELECT l.LogID, l.UserID, l.IPAddress, l.LoginTime
+  FROM LoginLog l JOIN Users u ON CAST(u.UserId AS CHAR) = l.UserID
+  WHERE u.UserName = User_Name AND l.LoggedIn AND l.LogoutTime IS NULL
+    AND (IFNULL(l.IPAddress, '') <> IFNULL(IPAddress, '') OR IFNULL(l.OperatingSystem, '') <> IFNULL(BrowserFingerPrintKey, ''));
+  -- the licence's open sessions, when they reach its concurrency limit
+  SELECT l.LogID, l.UserID, l.IPAddress, l.LoginTime
+  FROM LoginLog l JOIN Users u ON CAST(u.UserId AS CHAR) = l.UserID
+  WHERE u.LicenseKey = License_Key AND l.LoggedIn AND l.LogoutTime IS NULL
+    AND (SELECT COUNT(*) FROM LoginLog o JOIN Users ou ON CAST(ou.UserId AS CHAR) = o.UserID
+         WHERE ou.LicenseKey = License_Key AND o.LoggedIn AND o.LogoutTime IS NULL) >= IFNULL(limitCount, 0);
+  SELECT s.License_Key, s.License_Type, s.ConcurrencyCount FROM Licenses s WHERE s.License_Key = License_Key;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_UpdateLicenseKey $$
+CREATE PROCEDURE SP_Web_UpdateLicenseKey(IN GUID INT, IN UserId INT, IN LicenseKey VARCHAR(200))
+BEGIN
+  UPDATE Users u SET u.LicenseKey = LicenseKey WHERE u.GUID = GUID AND (IFNULL(UserId, 0) = 0 OR u.UserId = UserId);
+END $$
+
+DROP PROCEDURE IF EXISTS SP_HighriseERP_Notification_Insert $$
+CREATE PROCEDURE SP_HighriseERP_Notification_Insert(IN GUID INT, IN Notification_Id INT, IN Title VARCHAR(500),
+  IN Message TEXT, IN From_Date DATETIME, IN To_Date DATETIME, IN Is_Active BOOLEAN, IN Created_By VARCHAR(200))
+BEGIN
+  IF IFNULL(Notification_Id, 0) > 0 THEN
+    UPDATE LoginNotification n SET n.Title = Title, n.Message = Message, n.From_Date = From_Date, n.To_Date = To_Date,
+      n.Is_Active = IFNULL(Is_Active, TRUE)
+    WHERE n.Notification_Id = Notification_Id AND n.GUID = GUID;
+  ELSE
+    INSERT INTO LoginNotification (GUID, Title, Message, From_Date, To_Date, Is_Active, Created_By)
+    VALUES (GUID, Title, Message, From_Date, To_Date, IFNULL(Is_Active, TRUE), Created_By);
+  END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_HighriseERP_Notification_Dashbord $$
+CREATE PROCEDURE SP_HighriseERP_Notification_Dashbord(IN GUID INT, IN UserId VARCHAR(50))
+BEGIN
+  SELECT n.Notification_Id, n.Title, n.Message, n.From_Date, n.To_Date, n.Created_By,
+         (SELECT a.Action FROM LoginNotificationAction a WHERE a.Notification_Id = n.Notification_Id
+            AND a.UserId = UserId ORDER BY a.Action_Id DESC LIMIT 1) AS User_Action
+  FROM LoginNotification n
+  WHERE n.GUID = GUID AND n.Is_Active
+    AND (n.From_Date IS NULL OR n.From_Date <= NOW()) AND (n.To_Date IS NULL OR n.To_Date >= CURDATE())
+  ORDER BY n.Notification_Id DESC;
+  SELECT a.Action_Id, a.Notification_Id, a.Action, a.Action_On FROM LoginNotificationAction a
+  WHERE a.GUID = GUID AND a.UserId = UserId ORDER BY a.Action_Id DESC;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_HighriseERP_Notification_Action_Insert $$
+CREATE PROCEDURE SP_HighriseERP_Notification_Action_Insert(IN GUID INT, IN Notification_Id INT, IN UserId VARCHAR(50), IN Action VARCHAR(100))
+BEGIN
+  INSERT INTO LoginNotificationAction (Notification_Id, GUID, UserId, Action) VALUES (Notification_Id, GUID, UserId, Action);
 END $$
 
 DELIMITER ;

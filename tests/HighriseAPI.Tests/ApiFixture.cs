@@ -25,7 +25,7 @@ namespace HighriseAPI.Tests
 
         public static JsonElement Post(HttpClient client, string path, object body)
         {
-            HttpResponseMessage response = client.PostAsJsonAsync(path, body).Result;
+            HttpResponseMessage response = client.PostAsJsonAsync(path, body, new JsonSerializerOptions()).Result;
             Assert.True(response.IsSuccessStatusCode, path + " answered " + (int)response.StatusCode);
             return JsonDocument.Parse(response.Content.ReadAsStringAsync().Result).RootElement.Clone();
         }
@@ -42,6 +42,29 @@ namespace HighriseAPI.Tests
             connection.Open();
             using var command = new SqlCommand(text, connection);
             return command.ExecuteNonQuery();
+        }
+
+        public static string Scalar(string text)
+        {
+            using var connection = new SqlConnection(ConnectionString);
+            connection.Open();
+            return Convert.ToString(new SqlCommand(text, connection).ExecuteScalar());
+        }
+
+        /// <summary>A user with a role, a module with one page, and rights on both, under a GUID of its own</summary>
+        public static (int Guid, int UserId, string UserName) NewUser(string password = "secret", bool rights = true)
+        {
+            int guid = NewGuid();
+            string name = "user" + guid;
+            Sql($@"INSERT INTO admintool.Roles VALUES ({guid}, {guid}, 'Manager');
+                INSERT INTO admintool.Users (UserId, GUID, UserName, Password, RoleId, LicenseKey, InstallationId, Currency)
+                  VALUES ({guid}, {guid}, '{name}', '{password}', {guid}, 'KEY-{guid}', '1001', 'INR');
+                INSERT INTO admintool.Modules VALUES (7, {guid}, 'Sales', 1);
+                INSERT INTO admintool.Menus VALUES (70, {guid}, 7, 0, 'Orders', 'SalesOrder', 1);
+                INSERT INTO admintool.UserMenuRights VALUES ({guid}, {guid}, 70, TRUE, TRUE, FALSE, FALSE);");
+            if (rights)
+                Sql($"INSERT INTO admintool.UserModuleRights VALUES ({guid}, {guid}, 7)");
+            return (guid, guid, name);
         }
     }
 
