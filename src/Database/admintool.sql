@@ -128,6 +128,28 @@ CREATE TABLE IF NOT EXISTS LoginNotificationAction (
   Action_On DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
+CREATE TABLE IF NOT EXISTS Companies (
+  Company_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  Company_Name VARCHAR(200) NOT NULL,
+  PRIMARY KEY (GUID, Company_Id)
+);
+
+CREATE TABLE IF NOT EXISTS Projects (
+  Project_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  Company_Id INT NOT NULL,
+  Project_Name VARCHAR(200) NOT NULL,
+  PRIMARY KEY (GUID, Project_Id)
+);
+
+CREATE TABLE IF NOT EXISTS UserRightItems (
+  GUID INT NOT NULL,
+  UserId INT NOT NULL,
+  Company_Id INT NOT NULL,
+  PRIMARY KEY (GUID, UserId, Company_Id)
+);
+
 DELIMITER $$
 
 DROP PROCEDURE IF EXISTS SP_InsertUpdate_ErrorMessage $$
@@ -347,6 +369,42 @@ DROP PROCEDURE IF EXISTS SP_HighriseERP_Notification_Action_Insert $$
 CREATE PROCEDURE SP_HighriseERP_Notification_Action_Insert(IN GUID INT, IN Notification_Id INT, IN UserId VARCHAR(50), IN Action VARCHAR(100))
 BEGIN
   INSERT INTO LoginNotificationAction (Notification_Id, GUID, UserId, Action) VALUES (Notification_Id, GUID, UserId, Action);
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetRightItems $$
+CREATE PROCEDURE SP_Web_GetRightItems(IN GUID INT, IN UserId INT)
+BEGIN
+  SELECT c.Company_Id, c.Company_Name FROM Companies c
+  JOIN UserRightItems r ON r.GUID = c.GUID AND r.Company_Id = c.Company_Id AND r.UserId = UserId
+  WHERE c.GUID = GUID ORDER BY c.Company_Name;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetAllRoles $$
+CREATE PROCEDURE SP_Web_GetAllRoles(IN GUID INT)
+BEGIN
+  SELECT r.RoleId, r.RoleName FROM Roles r WHERE r.GUID = GUID ORDER BY r.RoleName;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetEventwiseProjectwiseEmailIds $$
+CREATE PROCEDURE SP_Web_GetEventwiseProjectwiseEmailIds(IN GUID INT, IN Event_Id INT, IN Project_Id INT)
+BEGIN
+  SELECT DISTINCT u.UserId, u.UserName, u.Email AS Email_Id FROM highrisealerts.EventConfig c
+  JOIN Users u ON u.GUID = c.GUID AND FIND_IN_SET(u.RoleId, c.Recipients)
+  WHERE c.GUID = GUID AND c.Event_Id = Event_Id AND (IFNULL(Project_Id, 0) = 0 OR c.Project_Id = Project_Id)
+    AND c.Is_Active AND IFNULL(u.Email, '') <> '' ORDER BY u.UserName;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Event_Transaction_Insert_log $$
+CREATE PROCEDURE SP_Event_Transaction_Insert_log(IN Transaction_Id INT, IN GUID INT, IN Schedule_Date DATETIME,
+  IN Event_Id INT, IN Template_Id INT, IN Subject VARCHAR(500), IN Message TEXT, IN Alert_Type INT,
+  IN Alert_From VARCHAR(200), IN Alert_To VARCHAR(1000), IN Alert_CC VARCHAR(1000), IN Alert_BCC VARCHAR(1000),
+  IN User_Name VARCHAR(200), IN Ref_Id1 VARCHAR(100), IN Ref_Id2 VARCHAR(100), IN AttacheFileName TEXT,
+  IN TrayId INT, IN Status INT, IN Remark VARCHAR(1000))
+BEGIN
+  INSERT INTO highrisealerts.Event_Transaction_Log (GUID, Schedule_Date, Event_Id, Template_Id, Subject, Message,
+    Alert_Type, Alert_From, Alert_To, Alert_CC, Alert_BCC, User_Name, Ref_Id1, Ref_Id2, AttacheFileName, TrayId, Status, Remark)
+  VALUES (GUID, Schedule_Date, Event_Id, Template_Id, Subject, Message, Alert_Type, Alert_From, Alert_To, Alert_CC,
+    Alert_BCC, User_Name, Ref_Id1, Ref_Id2, AttacheFileName, TrayId, Status, Remark);
 END $$
 
 DELIMITER ;

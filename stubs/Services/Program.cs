@@ -12,7 +12,7 @@ app.MapPost("/CoreAPI/Patch/{action}", (string action) => action == "GetHighrise
     ? Results.Json(new { IsSuccess = true, ClientMessage = "Subscription expired", Data = "3" })
     : Results.Json(new { IsSuccess = false, ClientMessage = "Subscription expired", Data = "" }));
 
-app.MapGet("/sms/send", (string to, string text) =>
+app.MapMethods("/sms/send", new[] { "GET", "POST" }, (string to, string text) =>
 {
     if (string.IsNullOrWhiteSpace(to)) return Results.Text("Error: no recipient\n");
     lock (outboxLock)
