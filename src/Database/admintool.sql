@@ -407,4 +407,18 @@ BEGIN
     Alert_BCC, User_Name, Ref_Id1, Ref_Id2, AttacheFileName, TrayId, Status, Remark);
 END $$
 
+DROP PROCEDURE IF EXISTS SP_Web_DocTypes_InsertUpdate $$
+CREATE PROCEDURE SP_Web_DocTypes_InsertUpdate(IN GUID INT, IN DocType_Id INT, IN DocType_Name VARCHAR(200),
+  IN Default_Location VARCHAR(500), IN MaxFileSize INT, IN Is_Active BOOLEAN)
+BEGIN
+  IF EXISTS (SELECT 1 FROM teldarexadmin.DocumentTypes d WHERE d.GUID = GUID AND d.DocType_Id = DocType_Id) THEN
+    UPDATE teldarexadmin.DocumentTypes d SET d.DocType_Name = IFNULL(DocType_Name, d.DocType_Name),
+      d.Default_Location = Default_Location, d.MaxFileSize = IFNULL(MaxFileSize, 0), d.Is_Active = IFNULL(Is_Active, TRUE)
+    WHERE d.GUID = GUID AND d.DocType_Id = DocType_Id;
+  ELSE
+    INSERT INTO teldarexadmin.DocumentTypes (DocType_Id, GUID, DocType_Name, Default_Location, MaxFileSize, Is_Active)
+    VALUES (DocType_Id, GUID, DocType_Name, Default_Location, IFNULL(MaxFileSize, 0), IFNULL(Is_Active, TRUE));
+  END IF;
+END $$
+
 DELIMITER ;

@@ -115,7 +115,8 @@ namespace HighriseAPI.Controller
                 string sDocument_Path = path + objData[0]["File_Name"].ToString().Trim();
                 if (System.IO.File.Exists(sDocument_Path))
                 {
-                    string tempPath = "";
+                    string tempPath = Path.Combine(Path.GetTempPath(), "HighrisePreview");
+                    Directory.CreateDirectory(tempPath);
                     DirectoryInfo downloadedMessageInfo = new DirectoryInfo(tempPath);
                     foreach (FileInfo fi in downloadedMessageInfo.GetFiles())
                     {
