@@ -150,6 +150,58 @@ CREATE TABLE IF NOT EXISTS UserRightItems (
   PRIMARY KEY (GUID, UserId, Company_Id)
 );
 
+-- This installation (Installation_Id in appsettings.json)
+CREATE TABLE IF NOT EXISTS Installation (
+  Installation_Id INT PRIMARY KEY,
+  Installation_Name VARCHAR(200) NOT NULL
+);
+INSERT IGNORE INTO Installation VALUES (1001, 'Highrise');
+
+CREATE TABLE IF NOT EXISTS TAndC_Header (
+  Header_Id INT AUTO_INCREMENT PRIMARY KEY,
+  GUID INT NOT NULL,
+  Title VARCHAR(500) NOT NULL,
+  Module_Id INT,
+  Is_Active BOOLEAN NOT NULL DEFAULT TRUE,
+  Created_By VARCHAR(200)
+);
+
+CREATE TABLE IF NOT EXISTS TAndC_Detail (
+  Detail_Id INT AUTO_INCREMENT PRIMARY KEY,
+  GUID INT NOT NULL,
+  Header_Id INT NOT NULL,
+  Sr_No INT NOT NULL DEFAULT 0,
+  Description TEXT NOT NULL
+);
+
+-- The terms and conditions chosen for a document (Ref_Type, Ref_Id)
+CREATE TABLE IF NOT EXISTS TAndC_Master (
+  GUID INT NOT NULL,
+  Ref_Type VARCHAR(50) NOT NULL,
+  Ref_Id INT NOT NULL,
+  Header_Id INT NOT NULL,
+  PRIMARY KEY (GUID, Ref_Type, Ref_Id)
+);
+
+CREATE TABLE IF NOT EXISTS DisplayTheme (
+  Theme_Id INT NOT NULL,
+  GUID INT NOT NULL,
+  Theme_Name VARCHAR(100) NOT NULL,
+  Primary_Color VARCHAR(20),
+  Secondary_Color VARCHAR(20),
+  Font_Family VARCHAR(100),
+  Font_Size VARCHAR(20),
+  Is_Default BOOLEAN NOT NULL DEFAULT FALSE,
+  PRIMARY KEY (GUID, Theme_Id)
+);
+
+CREATE TABLE IF NOT EXISTS DisplayThemeUser (
+  GUID INT NOT NULL,
+  UserId INT NOT NULL,
+  Theme_Id INT NOT NULL,
+  PRIMARY KEY (GUID, UserId)
+);
+
 DELIMITER $$
 
 DROP PROCEDURE IF EXISTS SP_InsertUpdate_ErrorMessage $$
@@ -419,6 +471,119 @@ BEGIN
     INSERT INTO teldarexadmin.DocumentTypes (DocType_Id, GUID, DocType_Name, Default_Location, MaxFileSize, Is_Active)
     VALUES (DocType_Id, GUID, DocType_Name, Default_Location, IFNULL(MaxFileSize, 0), IFNULL(Is_Active, TRUE));
   END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_Web_GetInstallationDetails $$
+CREATE PROCEDURE SP_Web_GetInstallationDetails()
+BEGIN
+  SELECT i.Installation_Id, i.Installation_Name FROM Installation i ORDER BY i.Installation_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Header_InsertUpdate $$
+CREATE PROCEDURE SP_TAndC_Header_InsertUpdate(IN GUID INT, IN Header_Id INT, IN Title VARCHAR(500), IN Module_Id INT,
+  IN Is_Active BOOLEAN, IN User_Name VARCHAR(200))
+BEGIN
+  DECLARE savedId INT DEFAULT IFNULL(Header_Id, 0);
+  IF savedId > 0 THEN
+    UPDATE TAndC_Header h SET h.Title = Title, h.Module_Id = Module_Id, h.Is_Active = IFNULL(Is_Active, TRUE)
+    WHERE h.GUID = GUID AND h.Header_Id = savedId;
+  ELSE
+    INSERT INTO TAndC_Header (GUID, Title, Module_Id, Is_Active, Created_By) VALUES (GUID, Title, Module_Id, IFNULL(Is_Active, TRUE), User_Name);
+    SET savedId = LAST_INSERT_ID();
+  END IF;
+  SELECT h.Header_Id, h.Title, h.Module_Id, h.Is_Active FROM TAndC_Header h WHERE h.GUID = GUID AND h.Header_Id = savedId;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Header_Get $$
+CREATE PROCEDURE SP_TAndC_Header_Get(IN GUID INT, IN Header_Id INT, IN Module_Id INT)
+BEGIN
+  SELECT h.Header_Id, h.Title, h.Module_Id, h.Is_Active FROM TAndC_Header h
+  WHERE h.GUID = GUID AND (IFNULL(Header_Id, 0) = 0 OR h.Header_Id = Header_Id)
+    AND (IFNULL(Module_Id, 0) = 0 OR h.Module_Id = Module_Id) ORDER BY h.Header_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Header_Delete $$
+CREATE PROCEDURE SP_TAndC_Header_Delete(IN GUID INT, IN Header_Id INT)
+BEGIN
+  DELETE FROM TAndC_Detail WHERE TAndC_Detail.GUID = GUID AND TAndC_Detail.Header_Id = Header_Id;
+  DELETE FROM TAndC_Header WHERE TAndC_Header.GUID = GUID AND TAndC_Header.Header_Id = Header_Id;
+  SELECT h.Header_Id, h.Title, h.Module_Id, h.Is_Active FROM TAndC_Header h WHERE h.GUID = GUID ORDER BY h.Header_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Detail_InsertUpdate $$
+CREATE PROCEDURE SP_TAndC_Detail_InsertUpdate(IN GUID INT, IN Detail_Id INT, IN Header_Id INT, IN Sr_No INT, IN Description TEXT)
+BEGIN
+  IF IFNULL(Detail_Id, 0) > 0 THEN
+    UPDATE TAndC_Detail d SET d.Sr_No = IFNULL(Sr_No, d.Sr_No), d.Description = Description
+    WHERE d.GUID = GUID AND d.Detail_Id = Detail_Id;
+  ELSE
+    INSERT INTO TAndC_Detail (GUID, Header_Id, Sr_No, Description) VALUES (GUID, Header_Id, IFNULL(Sr_No, 0), Description);
+  END IF;
+  SELECT d.Detail_Id, d.Header_Id, d.Sr_No, d.Description FROM TAndC_Detail d
+  WHERE d.GUID = GUID AND d.Header_Id = (SELECT x.Header_Id FROM TAndC_Detail x WHERE x.GUID = GUID
+    AND x.Detail_Id = IF(IFNULL(Detail_Id, 0) > 0, Detail_Id, LAST_INSERT_ID()))
+  ORDER BY d.Sr_No, d.Detail_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Details_Get $$
+CREATE PROCEDURE SP_TAndC_Details_Get(IN GUID INT, IN Header_Id INT)
+BEGIN
+  SELECT d.Detail_Id, d.Header_Id, h.Title, d.Sr_No, d.Description FROM TAndC_Detail d
+  JOIN TAndC_Header h ON h.Header_Id = d.Header_Id
+  WHERE d.GUID = GUID AND d.Header_Id = Header_Id ORDER BY d.Sr_No, d.Detail_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_TAndC_Master_Save $$
+CREATE PROCEDURE SP_TAndC_Master_Save(IN GUID INT, IN Ref_Type VARCHAR(50), IN Ref_Id INT, IN Header_Id INT)
+BEGIN
+  REPLACE INTO TAndC_Master (GUID, Ref_Type, Ref_Id, Header_Id) VALUES (GUID, Ref_Type, Ref_Id, Header_Id);
+  SELECT m.Ref_Type, m.Ref_Id, m.Header_Id, h.Title, d.Sr_No, d.Description FROM TAndC_Master m
+  JOIN TAndC_Header h ON h.Header_Id = m.Header_Id LEFT JOIN TAndC_Detail d ON d.Header_Id = m.Header_Id
+  WHERE m.GUID = GUID AND m.Ref_Type = Ref_Type AND m.Ref_Id = Ref_Id ORDER BY d.Sr_No, d.Detail_Id;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_SaveDisplayTheme $$
+CREATE PROCEDURE SP_SaveDisplayTheme(IN GUID INT, IN Theme_Id INT, IN Theme_Name VARCHAR(100), IN Primary_Color VARCHAR(20),
+  IN Secondary_Color VARCHAR(20), IN Font_Family VARCHAR(100), IN Font_Size VARCHAR(20), IN Is_Default BOOLEAN)
+BEGIN
+  IF IFNULL(Is_Default, FALSE) THEN
+    UPDATE DisplayTheme t SET t.Is_Default = FALSE WHERE t.GUID = GUID AND t.Theme_Id <> Theme_Id;
+  END IF;
+  IF EXISTS (SELECT 1 FROM DisplayTheme t WHERE t.GUID = GUID AND t.Theme_Id = Theme_Id) THEN
+    UPDATE DisplayTheme t SET t.Theme_Name = Theme_Name, t.Primary_Color = Primary_Color, t.Secondary_Color = Secondary_Color,
+      t.Font_Family = Font_Family, t.Font_Size = Font_Size, t.Is_Default = IFNULL(Is_Default, FALSE)
+    WHERE t.GUID = GUID AND t.Theme_Id = Theme_Id;
+  ELSE
+    INSERT INTO DisplayTheme VALUES (Theme_Id, GUID, Theme_Name, Primary_Color, Secondary_Color, Font_Family, Font_Size, IFNULL(Is_Default, FALSE));
+  END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_GetDisplayTheme $$
+CREATE PROCEDURE SP_GetDisplayTheme(IN GUID INT, IN UserId INT)
+BEGIN
+  SELECT t.Theme_Id, t.Theme_Name, t.Primary_Color, t.Secondary_Color, t.Font_Family, t.Font_Size, t.Is_Default
+  FROM DisplayTheme t WHERE t.GUID = GUID ORDER BY t.Theme_Id;
+  SELECT t.Theme_Id, t.Theme_Name, t.Primary_Color, t.Secondary_Color, t.Font_Family, t.Font_Size FROM DisplayTheme t
+  LEFT JOIN DisplayThemeUser u ON u.GUID = t.GUID AND u.UserId = UserId
+  WHERE t.GUID = GUID AND (t.Theme_Id = u.Theme_Id OR (u.Theme_Id IS NULL AND t.Is_Default)) LIMIT 1;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_SaveDisplayThemeUser $$
+CREATE PROCEDURE SP_SaveDisplayThemeUser(IN GUID INT, IN UserId INT, IN Theme_Id INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM DisplayThemeUser u WHERE u.GUID = GUID AND u.UserId = UserId) THEN
+    UPDATE DisplayThemeUser u SET u.Theme_Id = Theme_Id WHERE u.GUID = GUID AND u.UserId = UserId;
+  ELSE
+    INSERT INTO DisplayThemeUser VALUES (GUID, UserId, Theme_Id);
+  END IF;
+END $$
+
+DROP PROCEDURE IF EXISTS SP_GetDisplayThemeUser $$
+CREATE PROCEDURE SP_GetDisplayThemeUser(IN GUID INT, IN UserId INT)
+BEGIN
+  SELECT u.UserId, t.Theme_Id, t.Theme_Name, t.Primary_Color, t.Secondary_Color, t.Font_Family, t.Font_Size
+  FROM DisplayThemeUser u JOIN DisplayTheme t ON t.GUID = u.GUID AND t.Theme_Id = u.Theme_Id
+  WHERE u.GUID = GUID AND u.UserId = UserId;
 END $$
 
 DELIMITER ;
