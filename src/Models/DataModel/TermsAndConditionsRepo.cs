@@ -14,18 +14,18 @@ namespace HighriseAPI.Models.DataModel
         }
         public IConfiguration Config { get; }
 
-        public DataSet TAndC_Details_Get(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Details_Get", objData);
-        public DataSet TAndC_Master_Save(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Master_Save", objData);
-        public DataSet TAndC_Header_Delete(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_Delete", objData);
-        public DataSet TAndC_Header_InsertUpdate(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_InsertUpdate", objData);
-        public DataSet TAndC_Header_Get(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_Get", objData);
+        public DataSet TAndC_Details_Get(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Details_Get", ToParameters(objData));
+        public DataSet TAndC_Master_Save(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Master_Save", ToParameters(objData));
+        public DataSet TAndC_Header_Delete(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_Delete", ToParameters(objData));
+        public DataSet TAndC_Header_InsertUpdate(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_InsertUpdate", ToParameters(objData));
+        public DataSet TAndC_Header_Get(Dictionary<string, object> objData) => GetDataSet("SP_TAndC_Header_Get", ToParameters(objData));
 
-        public DataSet TAndC_Detail_InsertUpdate(SPCall objData)
-        {
-            return GetDataSet("SP_TAndC_Detail_InsertUpdate", objData.ToDictionary(item => item.Key, item => item.Value), objData.PrepareSqlParameters());
-        }
+        public DataSet TAndC_Detail_InsertUpdate(SPCall objData) => GetDataSet("SP_TAndC_Detail_InsertUpdate", objData.PrepareSqlParameters());
 
-        private DataSet GetDataSet(string procedure, Dictionary<string, object> objData, SqlParameter[] parameters = null)
+        private static SqlParameter[] ToParameters(Dictionary<string, object> objData) =>
+            objData.Select(item => new SqlParameter("@" + item.Key, item.Value.ToString())).ToArray();
+
+        private DataSet GetDataSet(string procedure, SqlParameter[] parameters)
         {
             var proc = DatabaseNames.AdminTool + ".." + procedure;
             DataSet ds = new DataSet();
@@ -40,11 +40,7 @@ namespace HighriseAPI.Models.DataModel
                         cmd.CommandTimeout = 180;
                         cmd.CommandText = proc;
                         cmd.Parameters.Clear();
-                        if (parameters != null)
-                            cmd.Parameters.AddRange(parameters);
-                        else
-                            foreach (var item in objData)
-                                cmd.Parameters.AddWithValue("@" + item.Key, item.Value.ToString());
+                        cmd.Parameters.AddRange(parameters);
                         using (var adpt = new SqlDataAdapter(cmd))
                         {
                             adpt.Fill(ds);
