@@ -63,7 +63,7 @@ namespace SqlServerStandIn
                 placeholders.Add("@p" + i);
             }
             command.CommandText = $"CALL `{database}`.`{name}`({string.Join(", ", placeholders)})";
-            int affected = WriteResults(writer, command, 0xFF, 0xC1);
+            int affected = WriteResults(writer, command, 0xFF);
             writer.ReturnStatus(0);
             writer.Done(0xFE, 0x0010, 0xE0, Math.Max(0, affected));
         }
@@ -73,11 +73,11 @@ namespace SqlServerStandIn
             using var command = new MySqlCommand(text, Open()) { CommandTimeout = 180 };
             if (!string.IsNullOrEmpty(Database) && connection.Database != Database)
                 connection.ChangeDatabase(Database);
-            int affected = WriteResults(writer, command, 0xFD, 0xC1);
+            int affected = WriteResults(writer, command, 0xFD);
             writer.Done(0xFD, 0x0010, 0xC3, Math.Max(0, affected));
         }
 
-        private static int WriteResults(TdsWriter writer, MySqlCommand command, byte doneToken, int selectCommand)
+        private static int WriteResults(TdsWriter writer, MySqlCommand command, byte doneToken)
         {
             using var reader = command.ExecuteReader();
             do
@@ -85,7 +85,7 @@ namespace SqlServerStandIn
                 if (reader.FieldCount == 0) continue;
                 var schema = reader.GetColumnSchema();
                 var columns = Enumerable.Range(0, reader.FieldCount)
-                    .Select(i => (reader.GetName(i), reader.GetFieldType(i), schema[i].NumericScale ?? 0)).ToList();
+                    .Select(i => (reader.GetName(i), TdsWriter.TypeInfo(reader.GetFieldType(i), schema[i].NumericScale ?? 0))).ToList();
                 writer.ColumnMetadata(columns);
                 long rows = 0;
                 object[] values = new object[reader.FieldCount];
@@ -96,7 +96,7 @@ namespace SqlServerStandIn
                     writer.Row(columns, values);
                     rows++;
                 }
-                writer.Done(doneToken, 0x0011, selectCommand, rows);
+                writer.Done(doneToken, 0x0011, 0xC1, rows);
             } while (reader.NextResult());
             return reader.RecordsAffected;
         }

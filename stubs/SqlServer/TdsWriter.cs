@@ -70,7 +70,20 @@ namespace SqlServerStandIn
             Done(doneToken, 0x0002, 0, 0);
         }
 
-        public void ColumnMetadata(IList<(string Name, Type Type, int Scale)> columns)
+        /// <summary>The TYPE_INFO a column of this .NET type is sent as</summary>
+        public static byte[] TypeInfo(Type t, int scale)
+        {
+            if (t == typeof(int) || t == typeof(short) || t == typeof(sbyte) || t == typeof(byte) || t == typeof(ushort)) return new byte[] { 0x26, 4 };
+            if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong)) return new byte[] { 0x26, 8 };
+            if (t == typeof(bool)) return new byte[] { 0x68, 1 };
+            if (t == typeof(double) || t == typeof(float)) return new byte[] { 0x6D, 8 };
+            if (t == typeof(decimal)) return new byte[] { 0x6C, 17, 38, (byte)scale };
+            if (t == typeof(DateTime)) return new byte[] { 0x6F, 8 };
+            if (t == typeof(byte[])) return new byte[] { 0xA5, 0xFF, 0xFF };
+            return new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Collation).ToArray();
+        }
+
+        public void ColumnMetadata(IList<(string Name, byte[] TypeInfo)> columns)
         {
             Byte(0x81);
             UInt16(columns.Count);
@@ -78,31 +91,20 @@ namespace SqlServerStandIn
             {
                 Int32(0);
                 UInt16(0x0001);
-                Type t = column.Type;
-                if (IsInt32(t)) Bytes(new byte[] { 0x26, 4 });
-                else if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong)) Bytes(new byte[] { 0x26, 8 });
-                else if (t == typeof(bool)) Bytes(new byte[] { 0x68, 1 });
-                else if (t == typeof(double) || t == typeof(float)) Bytes(new byte[] { 0x6D, 8 });
-                else if (t == typeof(decimal)) Bytes(new byte[] { 0x6C, 17, 38, (byte)column.Scale });
-                else if (t == typeof(DateTime)) Bytes(new byte[] { 0x6F, 8 });
-                else if (t == typeof(byte[])) Bytes(new byte[] { 0xA5, 0xFF, 0xFF });
-                else { Bytes(new byte[] { 0xE7, 0xFF, 0xFF }); Bytes(Collation); }
+                Bytes(column.TypeInfo);
                 Bytes(BVarChar(column.Name));
             }
         }
 
-        private static bool IsInt32(Type t) => t == typeof(int) || t == typeof(short) || t == typeof(sbyte) || t == typeof(byte) || t == typeof(ushort);
-
-        public void Row(IList<(string Name, Type Type, int Scale)> columns, object[] values)
+        public void Row(IList<(string Name, byte[] TypeInfo)> columns, object[] values)
         {
             Byte(0xD1);
             for (int i = 0; i < columns.Count; i++)
             {
-                Type t = columns[i].Type;
+                byte[] type = columns[i].TypeInfo;
                 object v = values[i];
                 bool isNull = v == null || v is DBNull;
-                if (t == typeof(byte[]) || !(IsInt32(t) || t == typeof(long) || t == typeof(uint) || t == typeof(ulong) || t == typeof(bool)
-                    || t == typeof(double) || t == typeof(float) || t == typeof(decimal) || t == typeof(DateTime)))
+                if (type[0] == 0xA5 || type[0] == 0xE7)
                 {
                     if (isNull) { Int64(-1); continue; }
                     byte[] bytes = v as byte[] ?? Encoding.Unicode.GetBytes(Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture));
@@ -112,18 +114,20 @@ namespace SqlServerStandIn
                     continue;
                 }
                 if (isNull) { Byte(0); continue; }
-                if (IsInt32(t)) { Byte(4); Int32(Convert.ToInt32(v)); }
-                else if (t == typeof(long) || t == typeof(uint) || t == typeof(ulong)) { Byte(8); Int64(Convert.ToInt64(v)); }
-                else if (t == typeof(bool)) { Byte(1); Byte((byte)(Convert.ToBoolean(v) ? 1 : 0)); }
-                else if (t == typeof(double) || t == typeof(float)) { Byte(8); Int64(BitConverter.DoubleToInt64Bits(Convert.ToDouble(v))); }
-                else if (t == typeof(decimal)) WriteDecimal(Convert.ToDecimal(v), columns[i].Scale);
-                else
+                switch (type[0])
                 {
-                    var date = Convert.ToDateTime(v);
-                    var sinceBase = date - new DateTime(1900, 1, 1);
-                    Byte(8);
-                    Int32((int)Math.Floor(sinceBase.TotalDays));
-                    Int32((int)Math.Round((date - date.Date).Ticks / (TimeSpan.TicksPerMillisecond * 10 / 3.0)));
+                    case 0x26 when type[1] == 4: Byte(4); Int32(Convert.ToInt32(v)); break;
+                    case 0x26: Byte(8); Int64(Convert.ToInt64(v)); break;
+                    case 0x68: Byte(1); Byte((byte)(Convert.ToBoolean(v) ? 1 : 0)); break;
+                    case 0x6D: Byte(8); Int64(BitConverter.DoubleToInt64Bits(Convert.ToDouble(v))); break;
+                    case 0x6C: WriteDecimal(Convert.ToDecimal(v), type[3]); break;
+                    default:
+                        var date = Convert.ToDateTime(v);
+                        var sinceBase = date - new DateTime(1900, 1, 1);
+                        Byte(8);
+                        Int32((int)Math.Floor(sinceBase.TotalDays));
+                        Int32((int)Math.Round((date - date.Date).Ticks / (TimeSpan.TicksPerMillisecond * 10 / 3.0)));
+                        break;
                 }
             }
         }
