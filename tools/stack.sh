@@ -52,6 +52,7 @@ start_mariadb
 start_standins
 case "${1:-test}" in
   test) dotnet test tests/HighriseAPI.Tests --logger "console;verbosity=normal" 2>&1 | tee /tmp/highrise-test.log ;;
-  start) cd src && dotnet run --urls http://127.0.0.1:5000 ;;
+  # run from the checkout root: the log folder that Helpers/Logger.cs makes in the working folder stays out of src
+  start) dotnet build -v q -nologo src >/dev/null && dotnet src/bin/Debug/net10.0/HighriseAPI.dll --contentRoot "$root/src" --urls http://127.0.0.1:5000 ;;
   *) echo "usage: tools/stack.sh test|start" >&2; exit 2 ;;
 esac
