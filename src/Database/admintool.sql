@@ -246,7 +246,7 @@ BEGIN
   SELECT u.LicenseKey, u.GUID, u.InstallationId, u.UserId, u.RoleId, r.RoleName, u.UserName, u.Currency,
          u.TermsConditions, u.LastPasswordChangedDate
   FROM Users u LEFT JOIN Roles r ON r.RoleId = u.RoleId
-  WHERE u.UserName = UserName AND u.Password = Password AND u.IsLockedOut = FALSE;
+  WHERE u.UserName = UserName AND BINARY u.Password = BINARY Password AND u.IsLockedOut = FALSE;
 END $$
 
 DROP PROCEDURE IF EXISTS aspnet_Membership_UpdateUserInfo $$
@@ -348,6 +348,10 @@ BEGIN
     WHERE l.LogID = LogID;
     SELECT LogID AS LogID;
   ELSE
+    IF IFNULL(LoggedIn, 0) = 0 THEN
+      UPDATE LoginLog l SET l.LoggedIn = FALSE, l.LogoutTime = NOW(), l.Remarks = Remarks
+      WHERE l.UserID = UserID AND l.LoggedIn AND l.LogoutTime IS NULL;
+    END IF;
     INSERT INTO LoginLog (UserID, GUID, LoggedIn, IPAddress, MachineName, Browser, OperatingSystem, Remarks, ModuleId, LogoutTime)
     VALUES (UserID, GUID, IFNULL(LoggedIn, 0) <> 0, IPAddress, MachineName, Browser, OperatingSystem, Remarks, ModuleId,
       IF(IFNULL(LoggedIn, 0) = 0, NOW(), NULL));

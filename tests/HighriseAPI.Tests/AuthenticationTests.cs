@@ -19,11 +19,12 @@ namespace HighriseAPI.Tests
             var login = new { UserName = user.UserName, Password = "secret", ModuleId = "7", IPAddress = "127.0.0.1", AuthKey = "fp" };
             Assert.Equal("Activation Details not found. Please Contact Administrator.", Message(Post(client, "Authentication/Login", login)));
 
-            var wrong = new { UserName = user.UserName, Password = "wrong", ModuleId = "7", IPAddress = "127.0.0.1", AuthKey = "fp" };
-            Assert.Equal("Invalid Username or Password", Message(Post(client, "Authentication/Login", wrong)));
+            Assert.Equal("Invalid Username or Password", Message(Post(client, "Authentication/Login", login with { Password = "SECRET" })));
             Assert.Equal("1", Scalar($"SELECT FailedPasswordAttemptCount FROM admintool.Users WHERE UserId = {user.UserId}"));
-            for (int i = 0; i < 4; i++)
-                Post(client, "Authentication/Login", wrong);
+            Assert.Equal("Invalid Username or Password", Message(Post(client, "Authentication/Login", login with { Password = "secret  " })));
+            Assert.Equal("2", Scalar($"SELECT FailedPasswordAttemptCount FROM admintool.Users WHERE UserId = {user.UserId}"));
+            for (int i = 0; i < 3; i++)
+                Post(client, "Authentication/Login", login with { Password = "wrong" });
             Assert.Equal("True", Scalar($"SELECT IsLockedOut FROM admintool.Users WHERE UserId = {user.UserId}"));
             Assert.Equal("Invalid Username or Password", Message(Post(client, "Authentication/Login", login)));
         }
@@ -89,9 +90,12 @@ namespace HighriseAPI.Tests
             Assert.Equal(1, security.GetProperty("menuRight").GetInt32());
 
             var noRights = NewUser(rights: false);
+            string logId = Post(client, "Authentication/UpdateLoginStatus", new Dictionary<string, object> { ["UserID"] = noRights.UserId.ToString(), ["LoggedIn"] = "1", ["GUID"] = noRights.Guid.ToString(),
+                ["IPAddress"] = "127.0.0.1", ["MachineName"] = "pc", ["Browser"] = "test", ["OperatingSystem"] = "fp", ["Remarks"] = "", ["LogID"] = "0", ["ModuleId"] = "7" }).GetProperty("data").GetString();
             var denied = Post(client, "Authentication/GetPageSecurity_ByUserId", new { UserId = noRights.UserId.ToString(), RightType = "View", PageSecurityName = "SalesOrder", GUID = noRights.Guid.ToString(), IPAddress = "127.0.0.1", MachineName = "pc", Browser = "test", BrowserFingerPrintKey = "fp", MODULE_ID = "7" });
             Assert.Equal(0, denied.GetProperty("moduleRight").GetInt32());
-            Assert.Equal("Due ModuleRight Logout", Scalar($"SELECT Remarks FROM admintool.LoginLog WHERE UserID = '{noRights.UserId}'"));
+            Assert.Equal("Due ModuleRight Logout", Scalar($"SELECT Remarks FROM admintool.LoginLog WHERE LogID = {logId} AND NOT LoggedIn AND LogoutTime IS NOT NULL"));
+            Assert.Equal("2", Scalar($"SELECT COUNT(*) FROM admintool.LoginLog WHERE UserID = '{noRights.UserId}' AND Remarks = 'Due ModuleRight Logout'"));
         }
 
         [Fact]

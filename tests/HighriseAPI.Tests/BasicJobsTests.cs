@@ -39,7 +39,11 @@ namespace HighriseAPI.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), "attach-" + NewGuid() + ".pdf");
             File.WriteAllBytes(path, new byte[1536]);
-            var info = Data(Post(api.Client(), "Alerts/GetAttachfileinfo", new { file = path }))[0];
+            File.WriteAllBytes(path + ".png", new byte[10]);
+            var files = Data(Post(api.Client(), "Alerts/GetAttachfileinfo", new { file = path, photo = path + ".png", empty = "" }));
+            Assert.Equal(2, files.GetArrayLength());
+            Assert.Equal(Path.GetFileName(path) + ".png", files[1].GetProperty("attachfilename").GetString());
+            var info = files[0];
             Assert.Equal(Path.GetFileName(path), info.GetProperty("attachfilename").GetString());
             Assert.Equal("1.5 KB", info.GetProperty("attachFileSize").GetString());
             Assert.Equal("fa-file-pdf-o", info.GetProperty("attachfileicon").GetString());

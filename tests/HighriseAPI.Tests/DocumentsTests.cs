@@ -70,7 +70,10 @@ namespace HighriseAPI.Tests
             Assert.False(Post(client, "Documents/FileExist", new[] { path with { File_Name = "never.txt" } }).GetProperty("isFileExist").GetBoolean());
             Assert.Equal("first invoice", client.PostAsJsonAsync("Documents/DownloadDocument", new[] { path }, new JsonSerializerOptions()).Result.Content.ReadAsStringAsync().Result);
             Assert.True(Post(client, "Documents/GetFilePreview", new[] { path }).GetProperty("isSuccess").GetBoolean());
-            Assert.Equal("Success", Post(client, "Documents/checkUserRightsDocument", new { GUID = guid, UserId = 1, ModuleId = 0 }).GetProperty("clientMessage").GetString());
+            var user = NewUser();
+            var rights = Data(Post(client, "Documents/checkUserRightsDocument", new { GUID = user.Guid, user.UserId, ModuleId = 0 }));
+            Assert.Equal("Orders", Assert.Single(rights.EnumerateArray()).GetProperty("Process_Name").GetString());
+            Assert.Empty(Data(Post(client, "Documents/checkUserRightsDocument", new { GUID = guid, UserId = 1, ModuleId = 0 })).EnumerateArray());
 
             var delete = new object[] { new { GUID = guid, DocType_Id = 2 }, new { GUID = guid, Document_Id = documentId }, new { File_Name = stored } };
             Assert.Equal("1 File Deleted", Post(client, "Documents/DeleteDocument", delete).GetProperty("clientMessage").GetString());

@@ -688,9 +688,9 @@ namespace HighriseAPI.Controller
             try
             {
                 resp.IsSuccess = true;
+                List<EventConfigurationFileinfo> attachfileList = new List<EventConfigurationFileinfo>();
                 foreach (KeyValuePair<string, object> kvp in objData)
                 {
-                    List<EventConfigurationFileinfo> attachfileList = new List<EventConfigurationFileinfo>();
                     EventConfigurationFileinfo attachfile = new EventConfigurationFileinfo();
 
                     if (!string.IsNullOrEmpty(kvp.Value.ToString()))

@@ -88,6 +88,7 @@ namespace HighriseAPI.Controller
             try
             {
                 System.Data.DataTable dt = documentManagementRepo.GetProcessListByUserId(objData);
+                objBaseResponse.Data = Newtonsoft.Json.JsonConvert.SerializeObject(dt);
                 objBaseResponse.ClientMessage = "Success";
                 objBaseResponse.IsSuccess = true;
             }
