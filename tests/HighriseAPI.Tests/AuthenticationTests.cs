@@ -11,6 +11,12 @@ namespace HighriseAPI.Tests
 
         private static string Message(System.Text.Json.JsonElement response) => response.GetProperty("clientMessage").GetString();
 
+        private static Dictionary<string, object> OpenSession((int Guid, int UserId, string UserName) user) => new()
+        {
+            ["UserID"] = user.UserId.ToString(), ["LoggedIn"] = "1", ["GUID"] = user.Guid.ToString(), ["IPAddress"] = "127.0.0.1",
+            ["MachineName"] = "pc", ["Browser"] = "test", ["OperatingSystem"] = "fp", ["Remarks"] = "", ["LogID"] = "0", ["ModuleId"] = "7"
+        };
+
         [Fact]
         public void Login_RightPasswordEndsAtTheLicenceCheck_WrongOnesCountAndLock()
         {
@@ -34,8 +40,7 @@ namespace HighriseAPI.Tests
         {
             var client = api.Client();
             var user = NewUser();
-            var status = new Dictionary<string, object> { ["UserID"] = user.UserId.ToString(), ["LoggedIn"] = "1", ["GUID"] = user.Guid.ToString(), ["IPAddress"] = "127.0.0.1",
-                ["MachineName"] = "pc", ["Browser"] = "test", ["OperatingSystem"] = "fp", ["Remarks"] = "", ["LogID"] = "0", ["ModuleId"] = "7" };
+            var status = OpenSession(user);
             string logId = Post(client, "Authentication/UpdateLoginStatus", status).GetProperty("data").GetString();
             Assert.Equal(user.UserId.ToString(), Scalar($"SELECT UserID FROM admintool.LoginLog WHERE LogID = {logId}"));
 
@@ -90,8 +95,7 @@ namespace HighriseAPI.Tests
             Assert.Equal(1, security.GetProperty("menuRight").GetInt32());
 
             var noRights = NewUser(rights: false);
-            string logId = Post(client, "Authentication/UpdateLoginStatus", new Dictionary<string, object> { ["UserID"] = noRights.UserId.ToString(), ["LoggedIn"] = "1", ["GUID"] = noRights.Guid.ToString(),
-                ["IPAddress"] = "127.0.0.1", ["MachineName"] = "pc", ["Browser"] = "test", ["OperatingSystem"] = "fp", ["Remarks"] = "", ["LogID"] = "0", ["ModuleId"] = "7" }).GetProperty("data").GetString();
+            string logId = Post(client, "Authentication/UpdateLoginStatus", OpenSession(noRights)).GetProperty("data").GetString();
             var denied = Post(client, "Authentication/GetPageSecurity_ByUserId", new { UserId = noRights.UserId.ToString(), RightType = "View", PageSecurityName = "SalesOrder", GUID = noRights.Guid.ToString(), IPAddress = "127.0.0.1", MachineName = "pc", Browser = "test", BrowserFingerPrintKey = "fp", MODULE_ID = "7" });
             Assert.Equal(0, denied.GetProperty("moduleRight").GetInt32());
             Assert.Equal("Due ModuleRight Logout", Scalar($"SELECT Remarks FROM admintool.LoginLog WHERE LogID = {logId} AND NOT LoggedIn AND LogoutTime IS NOT NULL"));
