@@ -412,12 +412,9 @@ CREATE PROCEDURE SP_web_AlertTray_Insert(IN GUID INT, IN User_Id INT, IN Event_I
   IN Subject VARCHAR(500), IN Message TEXT)
 BEGIN
   INSERT INTO AlertTray (GUID, User_Id, Event_Id, Ref_Id, Subject, Message)
-  SELECT GUID, User_Id, IFNULL(Event_Id, 0), Ref_Id, Subject, Message FROM DUAL
-  WHERE NOT EXISTS (SELECT 1 FROM AlertTray a WHERE a.GUID = GUID AND a.User_Id = User_Id
-    AND a.Event_Id = IFNULL(Event_Id, 0) AND a.Ref_Id <=> Ref_Id AND a.Subject <=> Subject AND a.Message <=> Message);
+  VALUES (GUID, User_Id, IFNULL(Event_Id, 0), Ref_Id, Subject, Message);
   SELECT a.Tray_Id, a.User_Id, a.Event_Id, a.Ref_Id, a.Subject, a.Message, a.Is_Read, a.Created_On FROM AlertTray a
-  WHERE a.GUID = GUID AND a.User_Id = User_Id AND a.Event_Id = IFNULL(Event_Id, 0) AND a.Ref_Id <=> Ref_Id
-    AND a.Subject <=> Subject AND a.Message <=> Message;
+  WHERE a.Tray_Id = LAST_INSERT_ID();
 END $$
 
 DROP PROCEDURE IF EXISTS SP_Web_GetAlertTray $$

@@ -54,6 +54,7 @@ namespace HighriseAPI.Tests
             var client = api.Client();
             int guid = NewGuid();
             var trigger = new Dictionary<string, object> { ["GUID"] = guid, ["Trigger_Id"] = 0, ["Event_Id"] = 5, ["Frequency_Id"] = 2, ["Schedule_Time"] = "09:00", ["Start_Date"] = "2026-12-10", ["Recipients"] = "1", ["Is_Active"] = true };
+            Assert.False(Post(client, "Alerts/SaveTrigger", new Dictionary<string, object>(trigger) { ["Start_Date"] = "31/12/2026" }).GetProperty("isSuccess").GetBoolean());
             Assert.Equal("1", Post(client, "Alerts/SaveTrigger", trigger).GetProperty("data").GetString());
             var saved = Assert.Single(Data(Post(client, "Alerts/GetTriggers", new { GUID = guid, Event_Id = 5 })).GetProperty("Table").EnumerateArray());
             Assert.Equal("Daily", saved.GetProperty("Frequency_Name").GetString());
@@ -63,6 +64,7 @@ namespace HighriseAPI.Tests
             Post(client, "Alerts/SaveTrigger", trigger);
             Assert.Equal("Weekly", Assert.Single(Data(Post(client, "Alerts/GetTriggers", new { GUID = guid, Event_Id = 5 })).GetProperty("Table").EnumerateArray()).GetProperty("Frequency_Name").GetString());
 
+            Assert.False(Post(client, "Alerts/DeleteTrigger", new { GUID = guid, Trigger_Id = "first" }).GetProperty("isSuccess").GetBoolean());
             Assert.Equal("1", Post(client, "Alerts/DeleteTrigger", new { GUID = guid, Trigger_Id = trigger["Trigger_Id"] }).GetProperty("data").GetString());
             Assert.Empty(Data(Post(client, "Alerts/GetTriggers", new { GUID = guid, Event_Id = 5 })).GetProperty("Table").EnumerateArray());
             Assert.Equal(4, Data(Post(client, "Alerts/GetFrequencyMaster", new { })).GetArrayLength());

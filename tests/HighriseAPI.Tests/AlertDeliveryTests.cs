@@ -51,7 +51,11 @@ namespace HighriseAPI.Tests
             Sql($@"INSERT INTO highrisealerts.EmailAccounts VALUES (3, {guid}, 'alerts@highrise.example', '', '', 0, FALSE, TRUE, 'SpecifiedPickupDirectory', '{folder}');
                 INSERT INTO highrisealerts.EventConfig (GUID, Event_Id, Recipients) VALUES ({guid}, 21, '{guid}')");
             string body = Convert.ToBase64String(Encoding.UTF8.GetBytes("<p>Your order SO-9 is ready</p>")).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-            var mail = new { MessageBody = body, AccountId = 3, ToSend = "buyer@highrise.example", Subject = "Order ready", GUID = guid, User_Name = "admin", Ref_Id1 = "SO-9" };
+            string attached = Path.Combine(Directory.CreateDirectory("Attachments").FullName, "invoice-" + guid + ".pdf"), elsewhere = Path.Combine(folder, "..", "private-" + guid + ".pdf");
+            File.WriteAllText(attached, "invoice");
+            File.WriteAllText(elsewhere, "private");
+            string attachments = Convert.ToBase64String(Encoding.UTF8.GetBytes(attached + "#" + elsewhere));
+            var mail = new { MessageBody = body, AccountId = 3, ToSend = "buyer@highrise.example", Subject = "Order ready", GUID = guid, User_Name = "admin", Ref_Id1 = "SO-9", Attachmentfile = attachments };
             var sent = Post(client, "Alerts/SendInstanceEmail", mail);
             Assert.True(sent.GetProperty("isSuccess").GetBoolean(), sent.GetProperty("clientMessage").GetString());
 
@@ -60,10 +64,13 @@ namespace HighriseAPI.Tests
             Assert.Contains("Subject: Order ready", eml);
             Assert.Contains("buyer@highrise.example", eml);
             Assert.Contains("<p>Your order SO-9 is ready</p>", eml);
+            Assert.Contains(Path.GetFileName(attached), eml);
+            Assert.DoesNotContain(Path.GetFileName(elsewhere), eml);
 
             var log = Data(Post(client, "Alerts/GeAlert_Log", new { GUID = guid }))[0];
             Assert.Equal("Email Send Successfully", log.GetProperty("Remark").GetString());
             Assert.Equal("buyer@highrise.example", log.GetProperty("Alert_To").GetString());
+            Assert.False(Post(client, "Alerts/GeAlert_Log", new { GUID = guid, From_Date = "31/12/2026" }).GetProperty("isSuccess").GetBoolean());
             Assert.True(Post(client, "Alerts/VerifyAlertSend", new { GUID = guid, Ref_Id1 = "SO-9" }).GetProperty("isSuccess").GetBoolean());
             int transaction = Data(Post(client, "Alerts/GetTransactionAlert", new { GUID = guid, Alert_Type = 1 }))[0].GetProperty("Transaction_Id").GetInt32();
             Assert.Equal("Order ready", Data(Post(client, "Alerts/GetTransactionAlertDetails", new { GUID = guid, Transaction_Id = transaction }))[0].GetProperty("Subject").GetString());
@@ -80,11 +87,11 @@ namespace HighriseAPI.Tests
             int guid = NewGuid();
             Sql($"INSERT INTO highrisealerts.Accounts VALUES (4, {guid}, 2, 'Gateway', 'http://127.0.0.1:5071/sms/send', 'u', 'p', 'to=#to&text=#message&template=#templateid')");
             string number = "98" + guid;
-            var sms = new { MessageBody = Convert.ToBase64String(Encoding.UTF8.GetBytes("Order SO-7 dispatched")), AccountId = 4, ToSend = number, SMSTemplate_Id = "T1", GUID = guid, Ref_Id1 = "SO-7" };
+            var sms = new { MessageBody = Convert.ToBase64String(Encoding.UTF8.GetBytes("Order SO-7 dispatched & packed")), AccountId = 4, ToSend = number, SMSTemplate_Id = "T1", GUID = guid, Ref_Id1 = "SO-7" };
             var sent = Post(client, "Alerts/SendInstanceSMS", sms);
             Assert.Equal("SMS Send Successfully", sent.GetProperty("clientMessage").GetString());
             string outbox = Path.Combine(Path.GetTempPath(), "highrise-sms-outbox.txt");
-            Assert.Contains(number + "\tOrder SO-7 dispatched", File.ReadAllLines(outbox));
+            Assert.Contains(number + "\tOrder SO-7 dispatched & packed", File.ReadAllLines(outbox));
             Assert.Equal("SMS Send Successfully", Data(Post(client, "Alerts/GeAlert_Log", new { GUID = guid }))[0].GetProperty("Remark").GetString());
         }
     }

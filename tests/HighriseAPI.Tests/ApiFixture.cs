@@ -2,6 +2,7 @@ using System.Data.SqlClient;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
+using HighriseAPI.Helpers;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
 
@@ -15,11 +16,11 @@ namespace HighriseAPI.Tests
         public const string ConnectionString = "Data Source=127.0.0.1,1433;Initial Catalog=Admintool;User ID=highrise;Password=highrise";
         private static readonly Random random = new Random();
 
+        /// <summary>A client with a bearer token from the program's own JWTHelper, signed with the configured key</summary>
         public HttpClient Client()
         {
             HttpClient client = CreateClient();
-            var token = Post(client, "Authentication/ReGenerateToken", new { UserId = "1" });
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token.GetProperty("clientMessage").GetString());
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", JWTHelper.GenerateToken(new() { ["UserId"] = "1" }));
             return client;
         }
 

@@ -88,11 +88,13 @@ namespace HighriseAPI.Tests
             var process = Data(Post(client, "Authentication/GetProcessList_ByUserId", new { GUID = user.Guid.ToString(), UserId = user.UserId.ToString(), ModuleId = "7" }))[0];
             Assert.Equal("Orders", process.GetProperty("Process_Name").GetString());
             Assert.True(process.GetProperty("Is_Add").GetBoolean());
+            Assert.False(Post(client, "Authentication/GetProcessList_ByUserId", new { GUID = user.Guid.ToString(), UserId = user.UserId.ToString(), ModuleId = (string)null }).GetProperty("isSuccess").GetBoolean());
 
             var page = new { UserId = user.UserId.ToString(), RightType = "Add", PageSecurityName = "SalesOrder", GUID = user.Guid.ToString(), IPAddress = "127.0.0.1", MachineName = "pc", Browser = "test", BrowserFingerPrintKey = "fp", MODULE_ID = "7" };
             var security = Post(client, "Authentication/GetPageSecurity_ByUserId", page);
             Assert.Equal(1, security.GetProperty("moduleRight").GetInt32());
             Assert.Equal(1, security.GetProperty("menuRight").GetInt32());
+            Assert.False(Post(client, "Authentication/GetPageSecurity_ByUserId", page with { PageSecurityName = (string)null }).GetProperty("isSuccess").GetBoolean());
 
             var noRights = NewUser(rights: false);
             string logId = Post(client, "Authentication/UpdateLoginStatus", OpenSession(noRights)).GetProperty("data").GetString();

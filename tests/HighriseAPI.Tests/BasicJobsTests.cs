@@ -29,9 +29,15 @@ namespace HighriseAPI.Tests
         [Fact]
         public void RegeneratedToken_IsAccepted_AndNoTokenIsRefused()
         {
-            Assert.True(Post(api.Client(), "Authentication/ValidateAccessToken", new { }).GetProperty("isSuccess").GetBoolean());
-            var response = api.CreateClient().PostAsync("Authentication/ValidateAccessToken", new StringContent("{}", null, "application/json")).Result;
-            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            var regenerated = api.CreateClient();
+            regenerated.DefaultRequestHeaders.Authorization = new("Bearer", Post(api.Client(), "Authentication/ReGenerateToken", new { UserId = "1" }).GetProperty("clientMessage").GetString());
+            Assert.True(Post(regenerated, "Authentication/ValidateAccessToken", new { }).GetProperty("isSuccess").GetBoolean());
+            foreach (string action in new[] { "Authentication/ValidateAccessToken", "Authentication/ReGenerateToken", "Authentication/Logout", "Authentication/BlackListActiveTokens",
+                "Alerts/SaveConfiguration", "Alerts/GeAlert_Log", "Documents/Doc_Sub_Types_Delete", "Patch/ExecutePatch", "Patch/TestPatchUpdation_AuthAPI", "Patch/TestPatchUpdation_ModuleAPI" })
+            {
+                var response = api.CreateClient().PostAsync(action, new StringContent("{\"UserID\":\"1\",\"GUID\":\"1\"}", null, "application/json")).Result;
+                Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, action + " answered " + (int)response.StatusCode);
+            }
         }
 
         [Fact]
@@ -40,6 +46,7 @@ namespace HighriseAPI.Tests
             string path = Path.Combine(Path.GetTempPath(), "attach-" + NewGuid() + ".pdf");
             File.WriteAllBytes(path, new byte[1536]);
             File.WriteAllBytes(path + ".png", new byte[10]);
+            Assert.False(Post(api.Client(), "Alerts/GetAttachfileinfo", new { file = path + ".missing" }).GetProperty("isSuccess").GetBoolean());
             var files = Data(Post(api.Client(), "Alerts/GetAttachfileinfo", new { file = path, photo = path + ".png", empty = "" }));
             Assert.Equal(2, files.GetArrayLength());
             Assert.Equal(Path.GetFileName(path) + ".png", files[1].GetProperty("attachfilename").GetString());

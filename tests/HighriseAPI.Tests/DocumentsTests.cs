@@ -70,16 +70,26 @@ namespace HighriseAPI.Tests
             Assert.False(Post(client, "Documents/FileExist", new[] { path with { File_Name = "never.txt" } }).GetProperty("isFileExist").GetBoolean());
             Assert.Equal("first invoice", client.PostAsJsonAsync("Documents/DownloadDocument", new[] { path }, new JsonSerializerOptions()).Result.Content.ReadAsStringAsync().Result);
             Assert.True(Post(client, "Documents/GetFilePreview", new[] { path }).GetProperty("isSuccess").GetBoolean());
+            string outside = Path.Combine(Path.GetDirectoryName(folder.TrimEnd('/')), "outside-" + guid + ".txt");
+            File.WriteAllText(outside, "not a document");
+            var escape = path with { File_Name = "../" + Path.GetFileName(outside) };
+            Assert.False(Post(client, "Documents/FileExist", new[] { escape }).GetProperty("isFileExist").GetBoolean());
+            Assert.False(client.PostAsJsonAsync("Documents/DownloadDocument", new[] { escape }, new JsonSerializerOptions()).Result.Content.ReadAsStringAsync().Result.Contains("not a document"));
             var user = NewUser();
             var rights = Data(Post(client, "Documents/checkUserRightsDocument", new { GUID = user.Guid, user.UserId, ModuleId = 0 }));
             Assert.Equal("Orders", Assert.Single(rights.EnumerateArray()).GetProperty("Process_Name").GetString());
             Assert.Empty(Data(Post(client, "Documents/checkUserRightsDocument", new { GUID = guid, UserId = 1, ModuleId = 0 })).EnumerateArray());
 
             var delete = new object[] { new { GUID = guid, DocType_Id = 2 }, new { GUID = guid, Document_Id = documentId }, new { File_Name = stored } };
+            int second = logs[1].GetProperty("Document_Id").GetInt32();
+            Post(client, "Documents/DeleteDocument", new object[] { delete[0], new { GUID = guid, Document_Id = second }, new { escape.File_Name } });
+            Assert.True(File.Exists(outside));
             Assert.Equal("1 File Deleted", Post(client, "Documents/DeleteDocument", delete).GetProperty("clientMessage").GetString());
             Assert.False(File.Exists(folder + stored));
             Assert.Equal("File Not Found", Post(client, "Documents/DeleteDocument", delete).GetProperty("clientMessage").GetString());
 
+            var tooLarge = Data(Upload(client, guid, 2, ("large.txt", new string('x', 4 * 1048576 + 1))));
+            Assert.Equal(1, Assert.Single(tooLarge.EnumerateArray()).GetProperty("Upload_Status_id").GetInt32());
             Assert.Equal("Document path not set", Upload(client, guid, 3, ("third.txt", "x")).GetProperty("clientMessage").GetString());
         }
     }

@@ -22,7 +22,7 @@ namespace HighriseAPI.Tests
             Assert.StartsWith("[#1052]", Post(other, "Patch/InstallationDetails", new { UserName = "admin" }).GetProperty("clientMessage").GetString());
 
             var patch = new { Patch_Name = "HighrisePatch_33_1", AccessToken = "none", Installation_Id = "1001", UserName = "admin", GUID = "1" };
-            Assert.Equal("[#1055] Something Went Wrong,Please contact System Administrator.", Post(client, "Patch/ExecutePatch", patch).GetProperty("clientMessage").GetString());
+            Assert.Equal("[#1055] Something Went Wrong,Please contact System Administrator.", Post(api.Client(), "Patch/ExecutePatch", patch).GetProperty("clientMessage").GetString());
             Assert.Equal("Subscription expired", Post(client, "Patch/GetHighrisePatches", new { Installation_Id = "1001" }).GetProperty("clientMessage").GetString());
         }
 
@@ -46,6 +46,7 @@ namespace HighriseAPI.Tests
             Assert.Equal(250.5m, rows[1].GetProperty("Amount").GetDecimal());
             var none = Post(client, "HighriseDataStudio/GetDetailForDataStudio", new { GUID = guid, From_Date = "2025-01-01", To_Date = "2025-01-31" });
             Assert.Equal("No Record Found", none.GetProperty("clientMessage").GetString());
+            Assert.Contains("31/12/2026", Post(client, "HighriseDataStudio/GetDetailForDataStudio", new { GUID = guid, From_Date = "31/12/2026", To_Date = "2026-11-30" }).GetProperty("clientMessage").GetString());
         }
 
         [Fact]

@@ -204,16 +204,16 @@ namespace HighriseAPI.Controller
                                 resp.lnkYes = "";
                                 if (!string.IsNullOrEmpty(LoginKeys) && !string.IsNullOrEmpty(LoginKeys1))
                                 {
-                                    int NDaysBeforeExpire = Convert.ToInt32(LoginKeys);
-                                    int PasswordChangedInNday = Convert.ToInt32(LoginKeys1);
+                                    int NDaysBeforeExpire = Convert.ToInt32(LoginKeys1);
+                                    int PasswordChangedInNday = Convert.ToInt32(LoginKeys);
                                     DateTime LastPasswordChangedDate = Convert.ToDateTime(dsUserDetails.Rows[0]["LastPasswordChangedDate"]);
                                     LastPasswordChangedDate = LastPasswordChangedDate.AddDays(NDaysBeforeExpire);
                                     TimeSpan DaysRemains = LastPasswordChangedDate.Subtract(DateTime.Now);
                                     DaysToExpire = Convert.ToInt32(DaysRemains.TotalDays);
 
-                                    if (DaysToExpire > 0)
+                                    if (DaysToExpire <= PasswordChangedInNday)
                                     {
-                                        if (DaysToExpire <= PasswordChangedInNday)
+                                        if (DaysToExpire > 0)
                                         {
                                             resp.lnkYes = "Continue";
                                             resp.ClientMessage = "Your password is going to expired  within " + DaysToExpire + " days .  Please change your password ";
@@ -374,7 +374,6 @@ namespace HighriseAPI.Controller
             return objBaseResponse;
         }
 
-        [AllowAnonymous]
         [HttpPost]
         public BaseResponse Logout(UserLogoutStatus objData)
         {
@@ -424,7 +423,6 @@ namespace HighriseAPI.Controller
             return resp;
         }
 
-        [AllowAnonymous]
         [HttpPost]
         public BaseResponse BlackListActiveTokens(Dictionary<string, object> objData)
         {
@@ -881,7 +879,6 @@ namespace HighriseAPI.Controller
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public BaseResponse ReGenerateToken(Dictionary<string, object> objData)
         {
             BaseResponse resp = new BaseResponse();

@@ -706,6 +706,7 @@ namespace HighriseAPI.Controller
             }
             catch (Exception ex)
             {
+                resp.IsSuccess = false;
                 resp.ClientMessage = ex.Message.ToString();
             }
 
@@ -955,7 +956,6 @@ namespace HighriseAPI.Controller
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public BaseResponse SaveConfiguration(Dictionary<string, object> objData)
         {
             try
@@ -1033,7 +1033,6 @@ namespace HighriseAPI.Controller
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public BaseResponse GeAlert_Log(Dictionary<string, object> objData)
         {
             BaseResponse resp = new BaseResponse();

@@ -19,7 +19,8 @@ namespace HighriseAPI.Models.DataModel
             DataSet ds = new DataSet();
             try
             {
-                using (SqlCommand cmd = SqlConnectionManager.Instance.CreateCommand())
+                using (SqlConnection connection = SqlConnectionManager.Instance)
+                using (SqlCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.CommandTimeout = 180;
@@ -41,9 +42,9 @@ namespace HighriseAPI.Models.DataModel
             {
                 throw;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.Message.ToString();
+                throw;
             }
 
             return (ds == null) ? null : ds.Tables[0];

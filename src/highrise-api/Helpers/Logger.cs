@@ -48,16 +48,19 @@ namespace HighriseAPI.Helpers
 
             String fileName = SubPath + "/" + string.Format("{0:yyyy-MM-dd}", DateTime.Now) + "_LogReportingAPI.log";
             var output =string.Format("{0:yyyy-MM-dd hh:mm:ss}" + " __ " + "{1}", DateTime.Now, logType.ToString() + " : " + strContent);
-            if (!File.Exists(fileName))
+            lock (padlock)
             {
-                // Create a file to write to.
-                using (StreamWriter sw = File.CreateText(fileName))                   
-                        sw.WriteLine(output);
-            }
-            else
-            {
-                using (StreamWriter sw = File.AppendText(fileName))
-                        sw.WriteLine(output);
+                if (!File.Exists(fileName))
+                {
+                    // Create a file to write to.
+                    using (StreamWriter sw = File.CreateText(fileName))                   
+                            sw.WriteLine(output);
+                }
+                else
+                {
+                    using (StreamWriter sw = File.AppendText(fileName))
+                            sw.WriteLine(output);
+                }
             }
         }
     }

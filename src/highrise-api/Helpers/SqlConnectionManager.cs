@@ -5,16 +5,17 @@ namespace HighriseAPI.Helpers
 {
     public sealed class SqlConnectionManager
     {
-        private static readonly Lazy<SqlConnection> _instance = new Lazy<SqlConnection>(() =>
-        {
-            var connection = new SqlConnection(Constants.ConnectionString);
-            connection.Open();
-            return connection;
-        });
-
+        /// <summary>
+        /// A new open connection for each caller to dispose; the connection pool shares them
+        /// </summary>
         public static SqlConnection Instance
         {
-            get { return _instance.Value; }
+            get
+            {
+                var connection = new SqlConnection(Constants.ConnectionString);
+                connection.Open();
+                return connection;
+            }
         }
 
         private SqlConnectionManager()

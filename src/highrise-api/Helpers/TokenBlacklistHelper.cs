@@ -17,7 +17,7 @@ namespace HighriseAPI.Helpers
         public void AddToBlacklist(string token)
         {
             RemoveExpiredTokens();
-            var cacheEntryOption = DateTimeOffset.Now.AddHours(1);
+            var cacheEntryOption = DateTimeOffset.Now.AddHours(2);
 
             _cache.Set(token, true, cacheEntryOption);
             _cachedKeys.Add(token);

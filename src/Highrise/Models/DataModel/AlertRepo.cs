@@ -249,9 +249,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -280,16 +280,15 @@ namespace HighriseAPI.Models.DataModel
                         {
                             command.Parameters.AddWithValue("@" + kvp.Key, kvp.Value.ToString());
                         }
-                        command.ExecuteNonQuery();
                         using (SqlDataAdapter da = new SqlDataAdapter(command))
                         {
                             da.Fill(ds);
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -326,9 +325,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -365,9 +364,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -403,9 +402,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -478,9 +477,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -516,9 +515,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -554,9 +553,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -592,9 +591,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -630,9 +629,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -668,9 +667,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -703,9 +702,9 @@ namespace HighriseAPI.Models.DataModel
                         result = await command.ExecuteNonQueryAsync();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -738,9 +737,9 @@ namespace HighriseAPI.Models.DataModel
                         result = await command.ExecuteNonQueryAsync();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -776,9 +775,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -814,9 +813,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -852,9 +851,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -890,9 +889,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -928,9 +927,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -966,9 +965,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1004,9 +1003,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
 
@@ -1045,9 +1044,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1082,9 +1081,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1119,9 +1118,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1157,9 +1156,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1182,7 +1181,8 @@ namespace HighriseAPI.Models.DataModel
                         try
             {
 
-                using (SqlCommand command = SqlConnectionManager.Instance.CreateCommand())
+                using (SqlConnection connection = SqlConnectionManager.Instance)
+                using (SqlCommand command = connection.CreateCommand())
                 {
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandTimeout = 180;
@@ -1217,7 +1217,8 @@ namespace HighriseAPI.Models.DataModel
             try
             {
 
-                using (SqlCommand command = SqlConnectionManager.Instance.CreateCommand())
+                using (SqlConnection connection = SqlConnectionManager.Instance)
+                using (SqlCommand command = connection.CreateCommand())
                 {
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandTimeout = 180;
@@ -1268,9 +1269,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1306,9 +1307,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1344,9 +1345,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1382,9 +1383,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1403,7 +1404,8 @@ namespace HighriseAPI.Models.DataModel
             try
             {
 
-                using (SqlCommand command = SqlConnectionManager.Instance.CreateCommand())
+                using (SqlConnection connection = SqlConnectionManager.Instance)
+                using (SqlCommand command = connection.CreateCommand())
                 {
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandTimeout = 180;
@@ -1449,9 +1451,9 @@ namespace HighriseAPI.Models.DataModel
                 if (objFilter.AccountId == -1)
                 {
                     string? sSite_Email_Id = "alerts@sender.example";
-                    string? sSite_Email_Pswd = "<SMTP_PASSWORD>";
+                    string? sSite_Email_Pswd = Config["DefaultEmailPassword"];
                     string? sSite_Smtp_Server = "smtp.gmail.com";
-                    int iSite_Smtp_Port = 100;
+                    int iSite_Smtp_Port = 587;
                     bool SSL_Enable = true;
                     bool bDefaultCred = true;
                     EmailHelper objEmailHelper = new EmailHelper(sSite_Smtp_Server,
@@ -1509,13 +1511,14 @@ namespace HighriseAPI.Models.DataModel
                                 if (objFilter.Attachmentfile != null)
                                 {
                                     string[] arrAttachmentName = objFilter.Attachmentfile.Split('#');
+                                    string attachmentFolder = Path.GetFullPath(Config["AlertAttachmentFolder"]) + Path.DirectorySeparatorChar;
 
                                     foreach (string strAttach in arrAttachmentName)
                                     {
                                         if (!string.IsNullOrEmpty(strAttach))
                                         {
                                             FileInfo info = new FileInfo(strAttach);
-                                            if (info.Exists)
+                                            if (info.Exists && info.FullName.StartsWith(attachmentFolder))
                                             {
                                                 objEmailHelper.AddAttachment(strAttach, EmailHelper.GetFileMimeType(strAttach));
                                                 sb.Append(strAttach + "|" + info.Length.ToString() + ";");
@@ -1569,7 +1572,7 @@ namespace HighriseAPI.Models.DataModel
                 if (objFilter.AccountId == -1)
                 {
                     string? sSite_Email_Id = "";
-                    string temp = "http://text.smschilly.in/app/smsapi/index.php??&key=<SMS_API_KEY>&campaign=<SMS_CAMPAIGN_ID>&routeid=<SMS_ROUTE_ID>&type=unicode&contacts=" + objFilter.ToSend + "&senderid=HIRISE&msg=" + objFilter.MessageBody;
+                    string temp = "https://text.smschilly.in/app/smsapi/index.php??&key=" + Config["SmsApiKey"] + "&campaign=<SMS_CAMPAIGN_ID>&routeid=<SMS_ROUTE_ID>&type=unicode&contacts=" + Uri.EscapeDataString(objFilter.ToSend) + "&senderid=HIRISE&msg=" + Uri.EscapeDataString(objFilter.MessageBody);
 
                     string webresponse = MakeWebRequest(temp);
 
@@ -1627,7 +1630,7 @@ namespace HighriseAPI.Models.DataModel
                                     else
                                     {
                                         string parameter = dt.Rows[i]["Parameters"].ToString();
-                                        parameter = parameter.Replace("#to", objFilter.ToSend.ToString().Trim()).Replace("#message", objFilter.MessageBody).Replace("#templateid", objFilter.SMSTemplate_Id).Replace("#GUID", objFilter.GUID.ToString());
+                                        parameter = parameter.Replace("#to", Uri.EscapeDataString(objFilter.ToSend.ToString().Trim())).Replace("#message", Uri.EscapeDataString(objFilter.MessageBody)).Replace("#templateid", objFilter.SMSTemplate_Id).Replace("#GUID", objFilter.GUID.ToString());
                                         URLSppend = "";
                                         URLSppend = dt.Rows[i]["URL"].ToString() + "?" + parameter;
                                         webresponse = MakeWebRequest(URLSppend);
@@ -1655,7 +1658,7 @@ namespace HighriseAPI.Models.DataModel
                                 objFilter.MessageBody = messagebody;
 
                                 string parameter = dt.Rows[i]["Parameters"].ToString();
-                                parameter = parameter.Replace("#to", objFilter.ToSend.ToString().Trim()).Replace("#message", objFilter.MessageBody).Replace("#templateid", objFilter.SMSTemplate_Id);
+                                parameter = parameter.Replace("#to", Uri.EscapeDataString(objFilter.ToSend.ToString().Trim())).Replace("#message", Uri.EscapeDataString(objFilter.MessageBody)).Replace("#templateid", objFilter.SMSTemplate_Id);
                                 string URLSppend = "";
                                 URLSppend = dt.Rows[i]["URL"].ToString() + "?" + parameter;
 
@@ -1716,7 +1719,8 @@ namespace HighriseAPI.Models.DataModel
             try
             {
 
-                using (SqlCommand command = SqlConnectionManager.Instance.CreateCommand())
+                using (SqlConnection connection = SqlConnectionManager.Instance)
+                using (SqlCommand command = connection.CreateCommand())
                 {
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandTimeout = 180;
@@ -1788,9 +1792,9 @@ namespace HighriseAPI.Models.DataModel
                         command.ExecuteNonQuery();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1820,9 +1824,9 @@ namespace HighriseAPI.Models.DataModel
                         command.ExecuteNonQuery();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {
@@ -1858,9 +1862,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    ex.Message.ToString();
+                    throw;
                 }
                 finally
                 {

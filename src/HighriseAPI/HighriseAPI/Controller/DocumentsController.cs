@@ -113,7 +113,7 @@ namespace HighriseAPI.Controller
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
                 string path = dt.Rows.Count > 0 ? dt.Rows[0]["Default_Location"]?.ToString() : "";
 
-                string sDocument_Path = path + objData[0]["File_Name"].ToString().Trim();
+                string sDocument_Path = path + Path.GetFileName(objData[0]["File_Name"].ToString().Trim());
                 if (System.IO.File.Exists(sDocument_Path))
                 {
                     string tempPath = Path.Combine(Path.GetTempPath(), "HighrisePreview");
@@ -164,7 +164,7 @@ namespace HighriseAPI.Controller
             {
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
                 string path = dt.Rows.Count > 0 ? dt.Rows[0]["Default_Location"]?.ToString() : "";
-                string sDocument_Path = path + objData[0]["File_Name"].ToString().Trim();
+                string sDocument_Path = path + Path.GetFileName(objData[0]["File_Name"].ToString().Trim());
                 if (System.IO.File.Exists(sDocument_Path))
                 {
                     objFileExistResponse.IsFileExist = true;
@@ -195,7 +195,7 @@ namespace HighriseAPI.Controller
             {
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
                 string path = dt.Rows.Count > 0 ? dt.Rows[0]["Default_Location"]?.ToString() : "";
-                string sDocument_Path = path + objData[0]["File_Name"].ToString().Trim();
+                string sDocument_Path = path + Path.GetFileName(objData[0]["File_Name"].ToString().Trim());
                 string attachment = "attachment; filename=" + objData[0]["File_Name"].ToString().Trim();
                 if (System.IO.File.Exists(sDocument_Path))
                 {
@@ -228,7 +228,7 @@ namespace HighriseAPI.Controller
 
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
                 string path = dt.Rows.Count > 0 ? dt.Rows[0]["Default_Location"]?.ToString() : "";
-                sDocument_Path = path + objData[2]["File_Name"].ToString().Trim();
+                sDocument_Path = path + Path.GetFileName(objData[2]["File_Name"].ToString().Trim());
                 intResult = documentManagementRepo.RemoveDocument(objData[1]);
                 objBaseResponse.IsSuccess = true;
                 if (intResult > 0)
@@ -329,6 +329,7 @@ namespace HighriseAPI.Controller
                     {
                         AlertStatus = 1;
                         AlertMessage = "File is Too Large. Maximum 9 MB file is allowed";
+                        sUploadFileName = "";
                     }
                     else
                     {
@@ -356,25 +357,25 @@ namespace HighriseAPI.Controller
                             AlertStatus = 1;
                             AlertMessage = ex.Message;
                         }
-
-                        objDocumentLog = new DocumentLog();
-                        objDocumentLog.Sr_No = 0;
-                        objDocumentLog.Entity_Type = intProcess;
-                        objDocumentLog.Entity_Id = intEntity;
-                        objDocumentLog.Remark = documentRemarks;
-                        objDocumentLog.Original_File_Name = sOriginalFileName;
-                        objDocumentLog.Uploaded_File_Name = sUploadFileName;
-                        objDocumentLog.Uploaded_By = sUserID;
-                        objDocumentLog.Status = 0;
-                        objDocumentLog.Document_Type = sDocumentType;
-                        objDocumentLog.Comp_Name = sCompanyID;
-                        objDocumentLog.GUID = sGuid;
-                        objDocumentLog.Upload_Status_id = AlertStatus;
-                        objDocumentLog.Upload_Status = AlertMessage;
-                        objDocumentLog.DocSubType_Id = documentSubtypeId;
-
-                        lstDocumentLog.Add(objDocumentLog);
                     }
+
+                    objDocumentLog = new DocumentLog();
+                    objDocumentLog.Sr_No = 0;
+                    objDocumentLog.Entity_Type = intProcess;
+                    objDocumentLog.Entity_Id = intEntity;
+                    objDocumentLog.Remark = documentRemarks;
+                    objDocumentLog.Original_File_Name = sOriginalFileName;
+                    objDocumentLog.Uploaded_File_Name = sUploadFileName;
+                    objDocumentLog.Uploaded_By = sUserID;
+                    objDocumentLog.Status = 0;
+                    objDocumentLog.Document_Type = sDocumentType;
+                    objDocumentLog.Comp_Name = sCompanyID;
+                    objDocumentLog.GUID = sGuid;
+                    objDocumentLog.Upload_Status_id = AlertStatus;
+                    objDocumentLog.Upload_Status = AlertMessage;
+                    objDocumentLog.DocSubType_Id = documentSubtypeId;
+
+                    lstDocumentLog.Add(objDocumentLog);
 
                 }
 
@@ -459,7 +460,6 @@ namespace HighriseAPI.Controller
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public BaseResponse Doc_Sub_Types_Delete([FromBody] Dictionary<string, dynamic> objData)
         {
             BaseResponse resp = new BaseResponse();

@@ -431,10 +431,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-
-                    e.Message.ToString();
+                    throw;
                 }
                 finally { Conn.Close(); }
             }
@@ -466,10 +465,9 @@ namespace HighriseAPI.Models.DataModel
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-
-                    e.Message.ToString();
+                    throw;
                 }
                 finally { Conn.Close(); }
             }

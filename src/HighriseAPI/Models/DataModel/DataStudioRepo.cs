@@ -43,10 +43,9 @@ namespace HighriseAPI.Models.DataModel
                         
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-
-                    e.Message.ToString();
+                    throw;
                 }
                 finally
                 {

@@ -167,7 +167,6 @@ namespace HighriseAPI.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public async Task<BaseResponse> ExecutePatch(Dictionary<string, object> objData)
         {
             string Patch_Name = objData["Patch_Name"].ToString();
@@ -808,7 +807,6 @@ namespace HighriseAPI.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public async Task<BaseResponse> TestPatchUpdation_AuthAPI(Dictionary<string, string> objData)
         {
             //Testsource
@@ -882,7 +880,6 @@ namespace HighriseAPI.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
         public async Task<BaseResponse> TestPatchUpdation_ModuleAPI(Dictionary<string, string> objData)
         {
             //Testsource
