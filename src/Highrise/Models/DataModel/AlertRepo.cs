@@ -1518,7 +1518,7 @@ namespace HighriseAPI.Models.DataModel
                                         if (!string.IsNullOrEmpty(strAttach))
                                         {
                                             FileInfo info = new FileInfo(strAttach);
-                                            if (info.Exists && info.FullName.StartsWith(attachmentFolder))
+                                            if (info.Exists && info.FullName.StartsWith(attachmentFolder, StringComparison.Ordinal))
                                             {
                                                 objEmailHelper.AddAttachment(strAttach, EmailHelper.GetFileMimeType(strAttach));
                                                 sb.Append(strAttach + "|" + info.Length.ToString() + ";");
