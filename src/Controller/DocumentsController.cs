@@ -223,7 +223,6 @@ namespace HighriseAPI.Controller
             {
 
                 string sDocument_Path = "";
-                System.Data.DataSet dtDocument = new System.Data.DataSet();
                 int intResult = 0;
 
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
@@ -268,20 +267,19 @@ namespace HighriseAPI.Controller
                 int iFileUploadedCount = 0;
                 int iFileUploadedFailCount = 0;
                 int FMaxFileSize = 25;
-                HttpContext h = HttpContext;
 
-                int intProcess = Convert.ToInt32(h.Request.Form["DocTypeID"]);
-                int intEntity = Convert.ToInt32(h.Request.Form["DocRefID"]);
+                int intProcess = Convert.ToInt32(HttpContext.Request.Form["DocTypeID"]);
+                int intEntity = Convert.ToInt32(HttpContext.Request.Form["DocRefID"]);
 
-                string sDocumentType = h.Request.Form["DocTypeName"];
+                string sDocumentType = HttpContext.Request.Form["DocTypeName"];
 
-                string sUserID = h.Request.Form["username"].ToString();//User Name
+                string sUserID = HttpContext.Request.Form["username"].ToString();//User Name
                 string sCompanyID = HttpContext.Request.Form["compname"].ToString();
 
-                int sGuid = Convert.ToInt32(h.Request.Form["GUID"]);
+                int sGuid = Convert.ToInt32(HttpContext.Request.Form["GUID"]);
 
-                string documentRemarks = h.Request.Form["strRemark"];
-                int documentSubtypeId = Convert.ToInt32(h.Request.Form["DocSubTypeId"]);
+                string documentRemarks = HttpContext.Request.Form["strRemark"];
+                int documentSubtypeId = Convert.ToInt32(HttpContext.Request.Form["DocSubTypeId"]);
 
                 Dictionary<string, dynamic> objData = new Dictionary<string, dynamic>();
                 objData.Add("DocType_Id", intProcess);

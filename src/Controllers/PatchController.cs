@@ -417,7 +417,6 @@ namespace HighriseAPI.Controllers
                 try
                 {
                     WebClient webClient = new WebClient();
-                    string downloadFileUrl = fileUrl;
 
                     webClient.DownloadFile(fileUrl, batchProcessesInputDirectoryPath + "/HighriseUpdateBuild/" + patchfile);
 
@@ -476,7 +475,6 @@ namespace HighriseAPI.Controllers
                     {
                         string dir = dvrow["Directory"].ToString();
                         string fileName = dvrow["FileName"].ToString();
-                        string type = dvrow["Type"].ToString();
 
                         string sourceFilePath = batchProcessesInputDirectoryPath + @"/" + dvrow["Module"].ToString() + @"/" + dir + fileName;
                         if (System.IO.File.Exists(sourceFilePath)) // Check File Available or Not
@@ -508,7 +506,6 @@ namespace HighriseAPI.Controllers
                     {
                         string dir = dvrow["Directory"].ToString();
                         string fileName = dvrow["FileName"].ToString();
-                        string type = dvrow["Type"].ToString();
 
 
                         try
@@ -744,7 +741,7 @@ namespace HighriseAPI.Controllers
                         }
                         else
                         {
-                            strErrorMsg = ((Exception)sqlEx).Message.Trim();
+                            strErrorMsg = sqlEx.Message.Trim();
                         }
                     }
                     else

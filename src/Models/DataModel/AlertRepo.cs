@@ -1174,8 +1174,6 @@ namespace HighriseAPI.Models.DataModel
         public int SaveEventConfig(SPCall objData)
         {         
             int result = -1;
-            Dictionary<string, object> data = new Dictionary<string, object>();
-         
                 string strSP = DatabaseNames.HighriseAlerts + ".." + "SP_Save_EventConfig_NewUI";
           
                         try
@@ -1210,8 +1208,6 @@ namespace HighriseAPI.Models.DataModel
         public int SaveWhatsappParameters(SPCall objData)
         {
             int result = -1;
-            Dictionary<string, object> data = new Dictionary<string, object>();
-
             string strSP = DatabaseNames.HighriseAlerts + ".." + "SP_WATemplateParameters_InsertUpdate";
 
             try
@@ -1399,7 +1395,6 @@ namespace HighriseAPI.Models.DataModel
         {
 
             int retVal = -1;
-            Dictionary<string, object> data = new Dictionary<string, object>();
             string strSP = DatabaseNames.HighriseAlerts + ".." + "SP_Save_EventConfig";
             try
             {
@@ -1430,7 +1425,6 @@ namespace HighriseAPI.Models.DataModel
         public BaseResponse SendInstanceEmail(SendInstanceAlert objFilter)
         {
             BaseResponse response = new BaseResponse();
-            List<EmailAccountList> AccountList = new List<EmailAccountList>();
 
 
             try
@@ -1505,9 +1499,6 @@ namespace HighriseAPI.Models.DataModel
                                 objEmailHelper.AddBccAddress("", null);
 
                                 StringBuilder sb = new StringBuilder();
-                                string emailBody = string.Empty;
-                                string Attachments = string.Empty;
-                                Dictionary<int, KeyValuePair<string, string>> dicAttachment = null;
                                 if (objFilter.Attachmentfile != null)
                                 {
                                     string[] arrAttachmentName = objFilter.Attachmentfile.Split('#');
@@ -1571,7 +1562,6 @@ namespace HighriseAPI.Models.DataModel
 
                 if (objFilter.AccountId == -1)
                 {
-                    string? sSite_Email_Id = "";
                     string temp = "https://text.smschilly.in/app/smsapi/index.php??&key=" + Config["SmsApiKey"] + "&campaign=<SMS_CAMPAIGN_ID>&routeid=<SMS_ROUTE_ID>&type=unicode&contacts=" + Uri.EscapeDataString(objFilter.ToSend) + "&senderid=HIRISE&msg=" + Uri.EscapeDataString(objFilter.MessageBody);
 
                     string webresponse = MakeWebRequest(temp);

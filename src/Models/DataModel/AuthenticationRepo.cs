@@ -407,8 +407,6 @@ namespace HighriseAPI.Models.DataModel
         #region GetProcessList_ByUserId
         public DataTable GetProcessList_ByUserId(Dictionary<string, object> objData)
         {
-            var result = new BaseResponse();
-
             var proc = DatabaseNames.AdminTool + ".." + "SP_Web_GetProcessList_ByUserId";
             DataTable dt = new DataTable();
             using (var Conn = new SqlConnection(Config.GetConnectionString("HighriseConnectionString")))

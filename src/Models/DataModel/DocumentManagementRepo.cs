@@ -191,7 +191,6 @@ namespace HighriseAPI.Models.DataModel
             
             string StoreProcedure = Models.Common.DatabaseNames.TeldarexAdmin + "..Sp_web_DocumentDelete";
 
-            DataSet ds = new DataSet();
             using (SqlConnection connection = new SqlConnection(this.Config.GetConnectionString("HighriseConnectionString")))
             {
                 try
@@ -209,7 +208,7 @@ namespace HighriseAPI.Models.DataModel
                             cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
                         }
 
-                        result = Convert.ToInt32(cmd.ExecuteNonQuery()); ;
+                        result = cmd.ExecuteNonQuery();
                     }
                 }
                 catch (Exception ex)

@@ -41,7 +41,7 @@ namespace HighriseAPI.Models.DataModel
                         cmd.Parameters.AddWithValue("@ErrorHostAddress", objErrorMessage.ErrorHostAddress);
                         cmd.Parameters.AddWithValue("@ErrorMessageDate", objErrorMessage.ErrorMessageDate);
 
-                        result = Convert.ToInt32(cmd.ExecuteNonQuery()); ;
+                        result = cmd.ExecuteNonQuery();
                         
                     }
                 }

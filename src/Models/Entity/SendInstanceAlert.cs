@@ -13,8 +13,4 @@ namespace HighriseAPI.Models.Entity
         public string Ref_Id1 { get; set; }
         public string Ref_Id2 { get; set; }
     }
-
-    public class EmailAccountList
-    {
-    }
 }
