@@ -512,11 +512,11 @@ namespace HighriseAPI.Controller
             int MenuRight = 0;
             try
             {
-                Dictionary<string, object> paremeters = new Dictionary<string, object>();
-                paremeters.Add("UserId", objData.UserId);
-                paremeters.Add("Right_Type", objData.RightType);
-                paremeters.Add("PageSecurityName", objData.PageSecurityName);
-                DataTable dtPageSecurity = AuthRepo.GetPageSecurity_ByUserId(paremeters);
+                Dictionary<string, object> parameters = new Dictionary<string, object>();
+                parameters.Add("UserId", objData.UserId);
+                parameters.Add("Right_Type", objData.RightType);
+                parameters.Add("PageSecurityName", objData.PageSecurityName);
+                DataTable dtPageSecurity = AuthRepo.GetPageSecurity_ByUserId(parameters);
 
                 try
                 {
@@ -587,11 +587,11 @@ namespace HighriseAPI.Controller
             try
             {
                 logger.Log(101, LogType.Info, "1111");
-                DataTable dtParentMenu = AuthRepo.GetModuleList(objData);
+                DataTable dtModuleList = AuthRepo.GetModuleList(objData);
                 objBaseResponse.IsSuccess = true;
                 logger.Log(101, LogType.Info, "2222");
 
-                objBaseResponse.Data = JsonConvert.SerializeObject(dtParentMenu);
+                objBaseResponse.Data = JsonConvert.SerializeObject(dtModuleList);
                 logger.Log(101, LogType.Info, "3333");
             }
             catch (Exception ex)
@@ -630,8 +630,8 @@ namespace HighriseAPI.Controller
             objBaseResponse.IsSuccess = false;
             try
             {
-                DataTable dtParentMenu = AuthRepo.GetSubscribedModuleList(objData);
-                objBaseResponse.Data = JsonConvert.SerializeObject(dtParentMenu);
+                DataTable dtModuleList = AuthRepo.GetSubscribedModuleList(objData);
+                objBaseResponse.Data = JsonConvert.SerializeObject(dtModuleList);
                 objBaseResponse.IsSuccess = true;
 
             }
@@ -791,8 +791,8 @@ namespace HighriseAPI.Controller
             BaseResponse objBaseResponse = new BaseResponse();
             try
             {
-                DataTable dtParentMenu = AuthRepo.GetProcessList_ByUserId(objData);
-                objBaseResponse.Data = JsonConvert.SerializeObject(dtParentMenu);
+                DataTable dtProcessList = AuthRepo.GetProcessList_ByUserId(objData);
+                objBaseResponse.Data = JsonConvert.SerializeObject(dtProcessList);
                 objBaseResponse.IsSuccess = true;
             }
             catch
@@ -809,11 +809,11 @@ namespace HighriseAPI.Controller
             BaseResponse objBaseResponse = new BaseResponse();
             try
             {
-                int dtParentMenu = AuthRepo.SaveLoginNotification(objData);
-                if (dtParentMenu >= 0)
+                int Result = AuthRepo.SaveLoginNotification(objData);
+                if (Result >= 0)
                 {
                     objBaseResponse.IsSuccess = true;
-                    objBaseResponse.Data = dtParentMenu.ToString();
+                    objBaseResponse.Data = Result.ToString();
                 }
                 else
                 {

@@ -276,14 +276,14 @@ namespace HighriseAPI.Controller
                 string sUserID = HttpContext.Request.Form["username"].ToString();//User Name
                 string sCompanyID = HttpContext.Request.Form["compname"].ToString();
 
-                int sGuid = Convert.ToInt32(HttpContext.Request.Form["GUID"]);
+                int iGuid = Convert.ToInt32(HttpContext.Request.Form["GUID"]);
 
                 string documentRemarks = HttpContext.Request.Form["strRemark"];
                 int documentSubtypeId = Convert.ToInt32(HttpContext.Request.Form["DocSubTypeId"]);
 
                 Dictionary<string, dynamic> objData = new Dictionary<string, dynamic>();
                 objData.Add("DocType_Id", intProcess);
-                objData.Add("GUID", sGuid);
+                objData.Add("GUID", iGuid);
 
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData);
                 if (dt.Rows.Count == 0)
@@ -368,7 +368,7 @@ namespace HighriseAPI.Controller
                     objDocumentLog.Status = 0;
                     objDocumentLog.Document_Type = sDocumentType;
                     objDocumentLog.Comp_Name = sCompanyID;
-                    objDocumentLog.GUID = sGuid;
+                    objDocumentLog.GUID = iGuid;
                     objDocumentLog.Upload_Status_id = AlertStatus;
                     objDocumentLog.Upload_Status = AlertMessage;
                     objDocumentLog.DocSubType_Id = documentSubtypeId;

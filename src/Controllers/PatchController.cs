@@ -55,8 +55,8 @@ namespace HighriseAPI.Controllers
                 CurrentInstallationID = Convert.ToInt32(configuration.GetSection("Installation_Id").Value);
                 if (CurrentInstallationID > 0)
                 {
-                    Dictionary<string, object> objData1 = new Dictionary<string, object>();
-                    DataTable objDT = PatchRepo.GetInstallationDetails(objData1);
+                    Dictionary<string, object> objParameters = new Dictionary<string, object>();
+                    DataTable objDT = PatchRepo.GetInstallationDetails(objParameters);
 
                     if (objDT.Rows.Count > 0)
                     {
@@ -211,26 +211,26 @@ namespace HighriseAPI.Controllers
 
                                 response = ExecutePatchDetails(Patch_Name, 0);
 
-                                Dictionary<string, object> objData1 = new Dictionary<string, object>();
-                                objData1.Add("AccessToken", AccessToken);
-                                objData1.Add("Installation_Id", InstallationId);
-                                objData1.Add("Patch_Name", Patch_Name);
-                                objData1.Add("Created_By", CreatedBy);
-                                objData1.Add("GUID", Guid);
+                                Dictionary<string, object> objPatchStatus = new Dictionary<string, object>();
+                                objPatchStatus.Add("AccessToken", AccessToken);
+                                objPatchStatus.Add("Installation_Id", InstallationId);
+                                objPatchStatus.Add("Patch_Name", Patch_Name);
+                                objPatchStatus.Add("Created_By", CreatedBy);
+                                objPatchStatus.Add("GUID", Guid);
 
                                 if (response.IsSuccess)
                                 {
-                                    objData1.Add("Message", "Patch Updated Successfully");
-                                    objData1.Add("Status", 1);
-                                    UpdateHighrisePatchStatus(objData1);
+                                    objPatchStatus.Add("Message", "Patch Updated Successfully");
+                                    objPatchStatus.Add("Status", 1);
+                                    UpdateHighrisePatchStatus(objPatchStatus);
                                     response.IsSuccess = true;
                                     response.ClientMessage = "Patch Updated Successfully";
                                 }
                                 else
                                 {
-                                    objData1.Add("Message", "Error While Updating Patch");
-                                    objData1.Add("Status", 2);
-                                    UpdateHighrisePatchStatus(objData1);
+                                    objPatchStatus.Add("Message", "Error While Updating Patch");
+                                    objPatchStatus.Add("Status", 2);
+                                    UpdateHighrisePatchStatus(objPatchStatus);
                                     response.IsSuccess = false;
                                     response.ClientMessage = "Error While Updating Patch";
                                    
@@ -255,28 +255,28 @@ namespace HighriseAPI.Controllers
 
                                 response = ExecutePatchDetails(Patch_Name, 1);
 
-                                Dictionary<string, object> objData2 = new Dictionary<string, object>();
-                                objData2.Add("AccessToken", AccessToken);
-                                objData2.Add("Installation_Id", InstallationId);
-                                objData2.Add("Patch_Name", Patch_Name);
-                                objData2.Add("Created_By", CreatedBy);
-                                objData2.Add("GUID", Guid);
+                                Dictionary<string, object> objPatchStatus = new Dictionary<string, object>();
+                                objPatchStatus.Add("AccessToken", AccessToken);
+                                objPatchStatus.Add("Installation_Id", InstallationId);
+                                objPatchStatus.Add("Patch_Name", Patch_Name);
+                                objPatchStatus.Add("Created_By", CreatedBy);
+                                objPatchStatus.Add("GUID", Guid);
 
                                
                                 if (response.IsSuccess)
                                 {
-                                    objData2.Add("Message", "Patch Updated Successfully");
-                                    objData2.Add("Status", 1);
-                                    UpdateHighrisePatchStatus(objData2);
+                                    objPatchStatus.Add("Message", "Patch Updated Successfully");
+                                    objPatchStatus.Add("Status", 1);
+                                    UpdateHighrisePatchStatus(objPatchStatus);
                                     response.IsSuccess = true;
                                     response.ClientMessage = "Patch Updated Successfully";
 
                                 }
                                 else
                                 {
-                                    objData2.Add("Message", "Error While Updating Patch");
-                                    objData2.Add("Status", 2);
-                                    UpdateHighrisePatchStatus(objData2);
+                                    objPatchStatus.Add("Message", "Error While Updating Patch");
+                                    objPatchStatus.Add("Status", 2);
+                                    UpdateHighrisePatchStatus(objPatchStatus);
                                     response.IsSuccess = false;
                                     response.ClientMessage = "Error While Updating Patch";
                                    

@@ -1562,9 +1562,9 @@ namespace HighriseAPI.Models.DataModel
 
                 if (objFilter.AccountId == -1)
                 {
-                    string temp = "https://text.smschilly.in/app/smsapi/index.php??&key=" + Config["SmsApiKey"] + "&campaign=<SMS_CAMPAIGN_ID>&routeid=<SMS_ROUTE_ID>&type=unicode&contacts=" + Uri.EscapeDataString(objFilter.ToSend) + "&senderid=HIRISE&msg=" + Uri.EscapeDataString(objFilter.MessageBody);
+                    string smsUrl = "https://text.smschilly.in/app/smsapi/index.php??&key=" + Config["SmsApiKey"] + "&campaign=<SMS_CAMPAIGN_ID>&routeid=<SMS_ROUTE_ID>&type=unicode&contacts=" + Uri.EscapeDataString(objFilter.ToSend) + "&senderid=HIRISE&msg=" + Uri.EscapeDataString(objFilter.MessageBody);
 
-                    string webresponse = MakeWebRequest(temp);
+                    string webresponse = MakeWebRequest(smsUrl);
 
                     if (webresponse.Contains("Sent Successfully"))
                     {

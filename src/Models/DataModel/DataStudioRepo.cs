@@ -19,8 +19,8 @@ namespace HighriseAPI.Models.DataModel
         #region GetDetailForDataStudio
         public DataTable GetDetailForDataStudio(Dictionary<string, object> objData)
         {
-            var credentialCall = DatabaseNames.HighriseCustom + ".." + "SP_DS_GetTokenTransactions";
-            DataSet dt = new DataSet();
+            var proc = DatabaseNames.HighriseCustom + ".." + "SP_DS_GetTokenTransactions";
+            DataSet ds = new DataSet();
             using (var Conn = new SqlConnection(Config.GetConnectionString("HighriseConnectionString")))
             {
                 try
@@ -30,7 +30,7 @@ namespace HighriseAPI.Models.DataModel
                     {
                         cmd.CommandType = CommandType.StoredProcedure;
                         cmd.CommandTimeout = 180;
-                        cmd.CommandText = credentialCall;
+                        cmd.CommandText = proc;
                         cmd.Parameters.Clear();
                         foreach (var item in objData)
                             cmd.Parameters.AddWithValue("@" + item.Key, item.Value.ToString());
@@ -38,7 +38,7 @@ namespace HighriseAPI.Models.DataModel
 
                         using (var adpt = new SqlDataAdapter(cmd))
                         {
-                            adpt.Fill(dt);
+                            adpt.Fill(ds);
                         }
                         
                     }
@@ -52,7 +52,7 @@ namespace HighriseAPI.Models.DataModel
                     Conn.Close();
                 }
             }
-            return dt.Tables[0];
+            return ds.Tables[0];
         }
         #endregion
     }

@@ -307,7 +307,7 @@ namespace HighriseAPI.Models.DataModel
 
             string StoreProcedure = Models.Common.DatabaseNames.TeldarexAdmin + "..SP_Web_Doc_Sub_Types_InsertUpdate";
 
-            int size = -1;
+            int result = -1;
             using (SqlConnection connection = new SqlConnection(this.Config.GetConnectionString("HighriseConnectionString")))
             {
                 try
@@ -325,9 +325,9 @@ namespace HighriseAPI.Models.DataModel
                             cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
                         }
 
-                        size = await cmd.ExecuteNonQueryAsync();
+                        result = await cmd.ExecuteNonQueryAsync();
 
-                        return size;
+                        return result;
                     }
                 }
                 catch (Exception ex)
@@ -419,7 +419,7 @@ namespace HighriseAPI.Models.DataModel
             
             string StoreProcedure = Models.Common.DatabaseNames.AdminTool + "..SP_Web_DocTypes_InsertUpdate";
 
-            int size = -1;
+            int result = -1;
             using (SqlConnection connection = new SqlConnection(this.Config.GetConnectionString("HighriseConnectionString")))
             {
                 try
@@ -437,9 +437,9 @@ namespace HighriseAPI.Models.DataModel
                             cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
                         }
 
-                        size = await cmd.ExecuteNonQueryAsync();
+                        result = await cmd.ExecuteNonQueryAsync();
 
-                        return size;
+                        return result;
                     }
                 }
                 catch (Exception ex)

@@ -26,9 +26,9 @@ namespace HighriseAPI.Models.DataModel
                     cmd.CommandTimeout = 180;
                     cmd.CommandText = SP;
 
-                    foreach (KeyValuePair<string, object> w in objData)
+                    foreach (KeyValuePair<string, object> keyValues in objData)
                     {
-                        cmd.Parameters.AddWithValue("@" + w.Key, w.Value.ToString());
+                        cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
                     }
 
                     using (var sda = new SqlDataAdapter(cmd))
