@@ -35,6 +35,7 @@ namespace HighriseAPI.Controllers
             catch(Exception ex)
             {
                 response.IsSuccess = false;
+                response.ClientMessage = ex.Message;
             }
             return response;
 
@@ -54,6 +55,7 @@ namespace HighriseAPI.Controllers
             catch(Exception ex)
             {
                 response.IsSuccess = false;
+                response.ClientMessage = ex.Message;
             }
             return response;
         }

@@ -30,8 +30,8 @@ namespace HighriseAPI.Controllers
             CaptchaResponse response = new CaptchaResponse();
             try
             {
-                var bmp = new Bitmap(130, 80);
-                var g = Graphics.FromImage(bmp);
+                using var bmp = new Bitmap(130, 80);
+                using var g = Graphics.FromImage(bmp);
                 g.Clear(Color.White);
                 var rnd = new Random();             
                 g.DrawLine(Pens.Black, rnd.Next(0, 50), rnd.Next(10, 30), rnd.Next(0, 200), rnd.Next(0, 50));
@@ -43,9 +43,10 @@ namespace HighriseAPI.Controllers
                 b = new HatchBrush(styles[rnd.Next(styles.Length - 3)], Color.FromArgb(rnd.Next(100, 255), rnd.Next(100, 255), rnd.Next(100, 255)), Color.White);
 
                 g.FillRectangle(b, rec);
+                b.Dispose();
                 string strID = CaptchaType == 1 ? string.Format("{0:X}", RandomNumberGenerator.GetInt32(1000000, 9999999)) : RandomNumberGenerator.GetInt32(100000, 999999).ToString();
 
-                var font = new Font("Courier New", 18, FontStyle.Bold);
+                using var font = new Font("Courier New", 18, FontStyle.Bold);
                 g.DrawString(strID, font, Brushes.Black, 20, 20);
 
                 CaptchaEntity captchaEntity = new CaptchaEntity();

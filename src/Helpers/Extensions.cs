@@ -17,7 +17,7 @@ namespace HighriseAPI.Helpers
             switch (json.ValueKind)
             {
                 case JsonValueKind.String: return json.GetString();
-                case JsonValueKind.Number: return json.TryGetInt64(out long l) ? l : json.GetDouble();
+                case JsonValueKind.Number: return json.TryGetInt64(out long l) ? (object)l : json.GetDouble();
                 case JsonValueKind.True: return true;
                 case JsonValueKind.False: return false;
                 case JsonValueKind.Array: return json.EnumerateArray().Select(ToValue).ToList();

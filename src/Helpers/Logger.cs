@@ -47,7 +47,7 @@ namespace HighriseAPI.Helpers
                 System.IO.Directory.CreateDirectory(SubPath);
 
             String fileName = SubPath + "/" + string.Format("{0:yyyy-MM-dd}", DateTime.Now) + "_LogReportingAPI.log";
-            var output =string.Format("{0:yyyy-MM-dd hh:mm:ss}" + " __ " + "{1}", DateTime.Now, logType.ToString() + " : " + strContent);
+            var output =string.Format("{0:yyyy-MM-dd HH:mm:ss}" + " __ " + "{1}", DateTime.Now, logType.ToString() + " : " + strContent);
             lock (padlock)
             {
                 if (!File.Exists(fileName))

@@ -28,7 +28,7 @@ namespace HighriseAPI.Models.DataModel
 
                     foreach (KeyValuePair<string, object> keyValues in objData)
                     {
-                        cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
+                        cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value?.ToString() ?? (object)DBNull.Value);
                     }
 
                     using (var sda = new SqlDataAdapter(cmd))

@@ -23,7 +23,7 @@ namespace HighriseAPI.Models.DataModel
         public DataSet TAndC_Detail_InsertUpdate(SPCall objData) => GetDataSet("SP_TAndC_Detail_InsertUpdate", objData.PrepareSqlParameters());
 
         private static SqlParameter[] ToParameters(Dictionary<string, object> objData) =>
-            objData.Select(item => new SqlParameter("@" + item.Key, item.Value.ToString())).ToArray();
+            objData.Select(item => new SqlParameter("@" + item.Key, item.Value?.ToString() ?? (object)DBNull.Value)).ToArray();
 
         private DataSet GetDataSet(string procedure, SqlParameter[] parameters)
         {

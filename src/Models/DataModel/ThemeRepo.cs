@@ -26,7 +26,7 @@ namespace HighriseAPI.Models.DataModel
             cmd.CommandText = DatabaseNames.AdminTool + ".." + procedure;
             cmd.Parameters.Clear();
             foreach (KeyValuePair<string, object> keyValues in objData)
-                cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value.ToString());
+                cmd.Parameters.AddWithValue("@" + keyValues.Key, keyValues.Value?.ToString() ?? (object)DBNull.Value);
             return cmd;
         }
 

@@ -34,7 +34,7 @@ namespace HighriseAPI.Models.DataModel
                         cmd.CommandText = proc;
                         cmd.Parameters.Clear();
                         foreach (var item in objData)
-                            cmd.Parameters.AddWithValue("@" + item.Key, item.Value.ToString());
+                            cmd.Parameters.AddWithValue("@" + item.Key, item.Value?.ToString() ?? (object)DBNull.Value);
                         using (var adpt = new SqlDataAdapter(cmd))
                         {
                             adpt.Fill(ds);
