@@ -196,11 +196,13 @@ namespace HighriseAPI.Controller
                 System.Data.DataTable dt = documentManagementRepo.GetDocumentPath(objData[0]);
                 string path = dt.Rows.Count > 0 ? dt.Rows[0]["Default_Location"]?.ToString() : "";
                 string sDocument_Path = path + Path.GetFileName(objData[0]["File_Name"].ToString().Trim());
-                string attachment = "attachment; filename=" + objData[0]["File_Name"].ToString().Trim();
+                var attachment = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+                attachment.SetHttpFileName((string)objData[0]["File_Name"].ToString().Trim());
                 if (System.IO.File.Exists(sDocument_Path))
                 {
 
                     System.IO.FileStream fs = System.IO.File.OpenRead(sDocument_Path);
+                    Response.Headers.ContentDisposition = attachment.ToString();
                     return fs;
                 }
                 else

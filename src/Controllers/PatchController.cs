@@ -416,7 +416,7 @@ namespace HighriseAPI.Controllers
 
                 try
                 {
-                    WebClient webClient = new WebClient();
+                    using WebClient webClient = new WebClient();
 
                     webClient.DownloadFile(fileUrl, batchProcessesInputDirectoryPath + "/HighriseUpdateBuild/" + patchfile);
 
@@ -779,7 +779,7 @@ namespace HighriseAPI.Controllers
                 var error_file = currentPath + "/" + string.Format("{0:yyyy-MM-dd}", DateTime.Now) + "_" + "LogHighriseHotFix.log";
 
 
-                var contents = string.Format("{0:yyyy-MM-dd hh:mm:ss} __ {1}", DateTime.Now, "info : " + strContent);
+                var contents = string.Format("{0:yyyy-MM-dd HH:mm:ss} __ {1}", DateTime.Now, "info : " + strContent);
                 if (!System.IO.File.Exists(error_file))
                 {
                    

@@ -72,6 +72,11 @@ namespace HighriseAPI.Helpers
                 response.IsSuccess = false;
                 response.ClientMessage = ex.Message;
             }
+            finally
+            {
+                mailMessage.Dispose();
+                smtpClient.Dispose();
+            }
             return response;
         }
     }

@@ -50,7 +50,7 @@ namespace HighriseAPI.Helpers
                 System.IO.Directory.CreateDirectory(SubPath);
 
             String fileName = SubPath + "/" + string.Format("{0:yyyy-MM-dd}", DateTime.Now) + "_LogHighriseHotFix.log";
-            var output = string.Format("{0:yyyy-MM-dd hh:mm:ss}" + " __ " + "{1}", DateTime.Now, "info" + " : " + strContent);
+            var output = string.Format("{0:yyyy-MM-dd HH:mm:ss}" + " __ " + "{1}", DateTime.Now, "info" + " : " + strContent);
             lock (padlock)
             {
                 if (!File.Exists(fileName))
